@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace OpenApi
+{
+    /// <summary>
+    /// 提供对象的类型扩展方法。
+    /// </summary>
+    public static class LYObjectExtension
+    {
+        #region Convert
+        internal static T Convert<T>(object value)
+        {
+            Type destType = typeof(T);
+            // Enum values are parsed from their string form; on failure the original value is kept
+            // and the cast below may throw.
+            if (destType.BaseType != null && destType.BaseType.Name == "Enum")
+            {
+                try
+                {
+                    value = Enum.Parse(destType, value.ToString());
+                }
+                catch { }
+            }
+            else if (!destType.Equals(value.GetType()))
+            {
+                try
+                {
+                    // Failed conversions yield default(T) silently instead of throwing.
+                    value = System.Convert.ChangeType(value, destType);
+                }
+                catch
+                {
+                    value = default(T);
+                }
+            }
+            return (T)value;
+        }
+        #endregion
+
+        #region Value
+        /// <summary>
+        /// 获取对象的值。
+        /// </summary>
+        /// <param name="objectValue">对象值</param>
+        /// <returns>返回对象的值。</returns>
+        public static string ToValueString(this object objectValue)
+        {
+            // Null maps to an empty JSON string, so callers never see null output.
+            if (objectValue == null) return "\"\"";
+
+            Type objType = objectValue.GetType();
+            string typName = objType.Name;
+            string value = string.Empty;
+
+            #region 类型判断
+            switch (typName)
+            {
+                case "Boolean":
+                    // Lowercase gives the JSON literals true/false.
+                    value = objectValue.ToString().ToLower();
+                    break;
+                case "DateTime":
+                    value = _GetDateTimeValue(objectValue);
+                    break;
+                case "String":
+                    value = _GetStringValue(objectValue);
+                    break;
+                case "Double":
+                case "Single":
+                case "Byte":
+                case "Int16":
+                case "Int32":
+                case "Int64":
+                case "UInt16":
+                case "UInt32":
+                case "UInt64":
+                    value = objectValue.ToString();
+                    break;
+                // Decimal, enums, char and plain objects fall here and yield an empty string, not
+                // a JSON value.
+                default:
+                    if (objType.IsGenericType || objType.IsArray)
+                    {
+                        value = _GetArrayValue(objectValue);
+                    }
+                    break;
+            }
+            #endregion
+            return value;
+        }
+        /// <summary>
+        /// 获取字符串类型表达式。
+        /// </summary>
+        /// <param name="objectValue">对象值。</param>
+        /// <returns>返回字符串表达式值。</returns>
+        private static string _GetStringValue(object objectValue)
+        {
+            string value = objectValue.ToString();
+            if (value.StartsWith("\""))
+            {
+                // A leading quote is assumed to pair with a trailing one; both are stripped so the
+                // value is not double-quoted. A single "\"" has length 1 and Substring(1, -1)
+                // throws.
+                value = value.Substring(1, value.Length - 2);
+            }
+            value = string.Format("\"{0}\"", value.WebEscape());
+            return value;
+        }
+        /// <summary>
+        /// 获取日期类型表达式。
+        /// </summary>
+        /// <param name="objectValue">对象值。</param>
+        /// <returns>返回日期表达式值。</returns>
+        private static string _GetDateTimeValue(object objectValue)
+        {
+            string value = string.Empty;
+            // DateTime.MinValue is treated as "no date" and written as an empty string.
+            if (objectValue.Equals(DateTime.MinValue))
+            {
+                value = "\"\"";
+            }
+            else
+            {
+                // Minutes precision; seconds and time zone are not kept.
+                value = string.Format("\"{0}\"", ((DateTime)objectValue).ToString("yyyy-MM-dd HH:mm"));
+            }
+            return value;
+        }
+        /// <summary>
+        /// 获取数组类型表达式。
+        /// </summary>
+        /// <param name="objectValue">对象值。</param>
+        /// <returns>返回数组表达式值。</returns>
+        private static string _GetArrayValue(dynamic objectValue)
+        {
+            List<string> value = new List<string>();
+            foreach (object row in objectValue)
+            {
+                value.Add(row.ToValueString());
+            }
+            return string.Format("[{0}]", value.Join(","));
+        }
+        #endregion
+    }
+}
