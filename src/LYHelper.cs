@@ -114,7 +114,7 @@ namespace OpenApi
         {
             Type dataType = data.GetType();
             List<Data.LYDataFieldAttribute> attributes = new List<Data.LYDataFieldAttribute>();
-            dataType.Get<Data.LYDataFieldAttribute>(attributes);
+            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(dataType, attributes);
             List<string> content = new List<string>();
             attributes.ForEach((field) => {
                 string propertyName = field.Property.Name;
@@ -235,7 +235,7 @@ namespace OpenApi
         {
             Type fieldType = instance.GetType();
             List<Data.LYDataFieldAttribute> attributes = new List<Data.LYDataFieldAttribute>();
-            fieldType.Get<Data.LYDataFieldAttribute>(attributes);
+            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(fieldType, attributes);
             List<string> json = new List<string>();
             attributes.ForEach((field) => { 
                 string propertyName = field.Property.Name;
@@ -337,7 +337,7 @@ namespace OpenApi
             List<string> xml = new List<string>();
             Type fieldType = instance.GetType();
             List<Data.LYDataFieldAttribute> attributes = new List<Data.LYDataFieldAttribute>();
-            fieldType.Get<Data.LYDataFieldAttribute>(attributes);
+            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(fieldType, attributes);
             attributes.ForEach((field) =>
             {
                 string propertyName = field.Property.Name;

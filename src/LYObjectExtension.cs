@@ -10,32 +10,25 @@ namespace OpenApi
     public static class LYObjectExtension
     {
         #region Convert
-        internal static T Convert<T>(object value)
+        /// <summary>
+        /// Converts through LYConvert.ChangeType: "1" gives true, an enum takes its name, and a
+        /// string that does not parse gives the type's default, for example "" gives 0.
+        /// </summary>
+        public static T Convert<T>(this object value) { return value.Convert<T>(default(T)); }
+        /// <summary>
+        /// Gives defaultValue for null and where ChangeType throws, as for an unknown enum name.
+        /// </summary>
+        public static T Convert<T>(this object value, T defaultValue)
         {
-            Type destType = typeof(T);
-            // Enum values are parsed from their string form; on failure the original value is kept
-            // and the cast below may throw.
-            if (destType.BaseType != null && destType.BaseType.Name == "Enum")
+            try
             {
-                try
-                {
-                    value = Enum.Parse(destType, value.ToString());
-                }
-                catch { }
+                object result = LYConvert.ChangeType(value, typeof(T));
+                return result is T ? (T)result : defaultValue;
             }
-            else if (!destType.Equals(value.GetType()))
+            catch
             {
-                try
-                {
-                    // Failed conversions yield default(T) silently instead of throwing.
-                    value = System.Convert.ChangeType(value, destType);
-                }
-                catch
-                {
-                    value = default(T);
-                }
+                return defaultValue;
             }
-            return (T)value;
         }
         #endregion
 

@@ -4,16 +4,10 @@ using System.Data.Common;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-using OpenApi.Security.LYCrypto;
+using static OpenApi.Security.LYCrypto;
 
 namespace OpenApi.Data
 {
-  /// <summary>
-  /// 数据库接口委托方法
-  /// </summary>
-  /// <param name="sender">调用对象</param>
-  /// <param name="e">参数</param>
-  public delegate void LYSqlLogEventHandler(ILYDB sender, LYSqlLogEventArgs e);
   /// <summary>
   /// 数据库接口类
   /// </summary>

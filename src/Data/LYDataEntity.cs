@@ -1124,7 +1124,7 @@ namespace OpenApi.Data
         {
             // Map returns null for skipped fields. This relies on Join leaving those null entries
             // out.
-            return this.AttributeField.DMLFields.Map<string>(field =>
+            return this.AttributeField.DMLFields.Map<LYDMLAttribute, string>(field =>
             {
                 if (field.DataField.IsAutomatic || !field.AllowInsert)
                     return null;

@@ -1,20 +1,6 @@
 namespace OpenApi.Data
 {
   /// <summary>
-  /// 排序方式
-  /// </summary>
-  public enum LYOrderBy
-  {
-    /// <summary>
-    /// 升序
-    /// </summary>
-    Asc,
-    /// <summary>
-    /// 降序
-    /// </summary>
-    Desc
-  }
-  /// <summary>
   /// 排序参数类
   /// </summary>
   public struct LYSort

@@ -56,6 +56,10 @@ namespace OpenApi.Security
             }
 
             LYSimpleHeader header = new LYSimpleHeader( cipherBin );
+            if ( header.SimpleType == LYSimpleType.Aes )
+            {
+                return _DecodeAES( cryptograph, cipherKey );
+            }
 
             Byte[] keyBuffer = header.IncludeKey ? header.Key : Encoding.UTF8.GetBytes( cipherKey );
             int headerLength = header.HeaderLength;
@@ -252,7 +256,7 @@ namespace OpenApi.Security
                 list.Add( string.Format("{0}{1}", code.Substring(yu, 1), code.Substring( xia, 1) ));
             }
 
-            return list.Join();
+            return list.Join(" ");
         }
         public string EncryptCode(string content)
         {

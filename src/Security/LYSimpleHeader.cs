@@ -29,6 +29,12 @@ namespace OpenApi.Security
             private set;
         }
 
+        public LYSimpleType SimpleType
+        {
+            get;
+            private set;
+        }
+
         public int HeaderLength
         {
             get
@@ -104,6 +110,7 @@ namespace OpenApi.Security
            }
 
            IncludeKey = (encryptBuffer[2] & ( 1 << 7 )) != 0;
+           SimpleType = (LYSimpleType)(encryptBuffer[2] & ~( 1 << 7 ));
 
            if (this.IncludeKey)
            {

@@ -1,0 +1,11 @@
+using System;
+
+namespace OpenApi.Threading
+{
+    /// <summary>
+    /// 任务异常事件参数
+    /// </summary>
+    public class LYTaskExceptionEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Builds the library and runs every test. Each file in tests/services/ starts a server or stand-in
+# that the tests need, and adds the command that stops it to STOP; all are stopped at the end.
+set -eu
+cd "$(dirname "$0")/.."
+export TEST_TMP=$(mktemp -d)
+STOP=()
+stop_all() {
+    for ((i = ${#STOP[@]} - 1; i >= 0; i--)); do eval "${STOP[$i]}" || true; done
+    rm -rf "$TEST_TMP"
+}
+trap stop_all EXIT
+# Mono keeps the registry in files: CurrentUser under HOME, the machine hives under MONO_REGISTRY_PATH.
+export HOME="$TEST_TMP/home" MONO_REGISTRY_PATH="$TEST_TMP/registry" MONO_IOMAP=all
+mkdir -p "$HOME" "$MONO_REGISTRY_PATH"
+for service in tests/services/*.sh; do
+    [ -e "$service" ] && . "$service"
+done
+dotnet test tests/OpenApi.Tests "$@"
