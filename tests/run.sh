@@ -11,6 +11,8 @@ stop_all() {
 }
 trap stop_all EXIT
 # Mono keeps the registry in files: CurrentUser under HOME, the machine hives under MONO_REGISTRY_PATH.
+# dotnet keeps its own folders and NuGet packages where they were.
+export DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
 export HOME="$TEST_TMP/home" MONO_REGISTRY_PATH="$TEST_TMP/registry" MONO_IOMAP=all
 mkdir -p "$HOME" "$MONO_REGISTRY_PATH"
 for service in tests/services/*.sh; do
