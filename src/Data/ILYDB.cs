@@ -92,7 +92,7 @@ namespace OpenApi.Data
         /// BeginTransaction and EndTransaction must be called as a pair on the same connection.
         /// </summary>
         void BeginTransaction();
-        void EndTransaction();
+        void EndTransaction(bool commit = true);
 
         DbParameterCollection ExecuteProc(string storedProc, DbParameter[] parameters);
 

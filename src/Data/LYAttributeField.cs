@@ -152,7 +152,7 @@ namespace OpenApi.Data
                     // Names are upper-cased and wrapped in the database's quote marks, e.g. Name
                     // "id" with [ and ] gives "[ID]".
                     d.InternalFieldName = string.Format(
-                        "{1}{0}{2}", field.Name.ToUpper(), db.EnclosedStart, db.EnclosedStop
+                        "{1}{0}{2}", field.Name.ToUpper(), db?.EnclosedStart, db?.EnclosedStop
                     );
 
                     // An empty SelectName or one equal to the field name gives the quoted name;
@@ -161,7 +161,7 @@ namespace OpenApi.Data
                     if (string.IsNullOrEmpty(d.SelectName) || d.SelectName == field.Name)
                     {
                         d.SelectName = string.Format(
-                            "{1}{0}{2}", field.Name.ToUpper(), db.EnclosedStart, db.EnclosedStop
+                            "{1}{0}{2}", field.Name.ToUpper(), db?.EnclosedStart, db?.EnclosedStop
                         );
                     }
                     else
@@ -170,8 +170,8 @@ namespace OpenApi.Data
                             "{0} as {2}{1}{3}",
                             d.SelectName,
                             field.Name,
-                            db.EnclosedStart,
-                            db.EnclosedStop
+                            db?.EnclosedStart,
+                            db?.EnclosedStop
                         );
                     }
                 }

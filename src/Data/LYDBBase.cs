@@ -139,10 +139,11 @@ namespace OpenApi.Data
       {
         throw new LYDBException("数据库不支持参数形式！");
       }
-      DbCommand cmd = _TransactionCommand;
-      if (cmd == null)
+      // Each call gets a command of its own, which the caller disposes; in a transaction it joins it.
+      DbCommand cmd = Connection.CreateCommand();
+      if (_TransactionCommand != null)
       {
-        cmd = Connection.CreateCommand();
+        cmd.Transaction = _TransactionCommand.Transaction;
       }
       cmd.CommandType = type;
       cmd.CommandText = command;
@@ -605,11 +606,12 @@ namespace OpenApi.Data
     /// <summary>
     /// 结束事务
     /// </summary>
-    public void EndTransaction()
+    /// <param name="commit">为false时回滚事务</param>
+    public void EndTransaction(bool commit = true)
     {
       try
       {
-        _TransactionCommand.Transaction.Commit();
+        if (commit) _TransactionCommand.Transaction.Commit(); else _TransactionCommand.Transaction.Rollback();
       }
       catch (Exception e)
       {

@@ -51,15 +51,17 @@ namespace OpenApi.Data
         try
         {
           Commands.ForEach(command => DB.Write(command.Command, command.Parameters));
+          DB.EndTransaction();
           Commands = new List<LYDBCommand>();
         }
         catch (Exception e)
         {
+          // A failed command rolls back the ones before it.
+          if (DB.TranscationRunning) DB.EndTransaction(false);
           throw e;
         }
         finally
         {
-          DB.EndTransaction();
           DB.Close();
         }
       }

@@ -832,8 +832,8 @@ namespace OpenApi.Data
             // Only the one named column is set. propertyName is compared to field names (f.Name)
             // and is also written into the SQL as the column name. If no field has that name, Find
             // returns null and GetValue throws.
-            string command = string.Format(@"update {0} set {1}=:value where {2}"
-                , this.TableName, propertyName, primaryKeyWhere);
+            string command = string.Format(@"update {0} set {1}={3}value where {2}"
+                , this.TableName, propertyName, primaryKeyWhere, this.DB.ParemeterChar);
 
             return this.DB.Execute(command, parameters.ToArray());
         }

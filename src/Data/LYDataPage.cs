@@ -132,7 +132,7 @@ namespace OpenApi.Data
 
     private int _GetRecordCount()
     {
-      string countCommand = string.Format("select count(*) from ({0})", QueryCommand);
+      string countCommand = string.Format("select count(*) from ({0}) t", QueryCommand);
       DbParameter[] parameters = new DbParameter[Parameters.Length];
       for (int i = 0; i < parameters.Length; i++)
       {
@@ -178,7 +178,7 @@ namespace OpenApi.Data
         string command = _Command;
         if (!string.IsNullOrEmpty(QueryWhere))
         {
-          command = string.Format("select * from ({0}) where {1}", command, QueryWhere);
+          command = string.Format("select * from ({0}) t where {1}", command, QueryWhere);
         }
         if (!string.IsNullOrEmpty(Sort))
         {
@@ -221,7 +221,7 @@ namespace OpenApi.Data
     public List<string> Distinct(string fieldName)
     {
       List<string> values = new List<string>();
-      string command = string.Format("select distinct {0} from ({1}) order by {0}", fieldName, QueryCommand);
+      string command = string.Format("select distinct {0} from ({1}) t order by {0}", fieldName, QueryCommand);
       DataTable table = _DB.Read(command, Parameters);
       foreach (DataRow row in table.Rows)
       {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Data;
 using System.Text.RegularExpressions;
 using System.Data.Common;
 
@@ -133,6 +134,32 @@ namespace OpenApi.Data
         }
 
         /// <summary>
+        /// 获取当前数据库的数据表列表
+        /// </summary>
+        /// <returns>表名列表</returns>
+        public override List<string> GetTables()
+        {
+            // MySql's first restriction is the catalog; the database is the second.
+            Open();
+            DataTable tables = Connection.GetSchema("Tables", new string[] { null, DBName });
+            Close();
+            return tables.ToList<string>("TABLE_NAME");
+        }
+
+        /// <summary>
+        /// 获取数据表结构
+        /// </summary>
+        /// <param name="tableName">表格名称</param>
+        /// <returns>数据表结构数据集</returns>
+        public override DataTable GetTableColumns(string tableName)
+        {
+            Open();
+            DataTable columns = Connection.GetSchema("Columns", new string[] { null, DBName, tableName });
+            Close();
+            return columns;
+        }
+
+        /// <summary>
         /// 克隆一个当前实例对象
         /// </summary>
         /// <returns>克隆的实例</returns>
@@ -169,8 +196,7 @@ namespace OpenApi.Data
         /// <returns>当前时间</returns>
         public override DateTime GetDate()
         {
-            // Runs through Scalar, so the outcome depends on whether MySQL accepts GetDate().
-            string command=string.Format("select GetDate()");
+            string command=string.Format("select sysdate()");
             return Scalar<DateTime>(command);
         }
 

@@ -92,6 +92,11 @@ namespace OpenApi.Data
                 // A type that is not numeric and matches no case leaves dbType empty.
                 break;
             }
+            // An automatic field becomes an auto-increment Int, which MySQL takes only on a key.
+            if (IsAutomatic)
+            {
+                dbType = "Int Auto_Increment Primary Key";
+            }
             // Names are upper-cased and wrapped in backticks, for example "id" becomes `ID`.
             return string.Format("`{0}` {1}{2}", Name.ToUpper(), dbType, AllowNull?"":" not null");
         }
