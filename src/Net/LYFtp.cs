@@ -64,7 +64,7 @@ namespace OpenApi.Net
             {
                 string[] parts = host.Split(new char[] { '/' });
                 fileHost = parts[0];
-                folder = parts[1];
+                folder = host.Substring(fileHost.Length + 1);
             }
 
             if (fileHost.Contains(":"))
@@ -268,7 +268,6 @@ namespace OpenApi.Net
 
             using (Stream stream = (request.GetResponse() as FtpWebResponse).GetResponseStream())
             {
-                stream.ReadTimeout = 3600000;
                 stream.ReadAll();
             }
         }

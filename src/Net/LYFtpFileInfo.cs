@@ -117,7 +117,7 @@ namespace OpenApi.Net
 
                 if ( r.IsMatch(fileCreateDate) )
                 {
-                    Regex yearRegex = new Regex( "[a-z]{3} [0-9]{1,2} [0-9]{4}", RegexOptions.IgnoreCase);
+                    Regex yearRegex = new Regex( "[a-z]{3} [0-9]{1,2} +[0-9]{4}", RegexOptions.IgnoreCase);
 
                     if (!yearRegex.IsMatch( fileCreateDate ))
                     {
@@ -133,7 +133,7 @@ namespace OpenApi.Net
             }
         }
 
-        public string ToString()
+        public override string ToString()
         {
             return this.Name;
         }

@@ -1,11 +1,13 @@
 using System;
+using System.Configuration;
 
 namespace OpenApi.Net
 {
     public class LYSms
     {
-        private static readonly string _IntranetURL = "http://203.0.113.20/Api/SmsApi/";
-        private static readonly string _InternetURL = "http://203.0.113.162:8070/SmsProxy/SendSms";
+        // The appSettings "LYSms.IntranetURL" and "LYSms.InternetURL" of the app's config point at another gateway.
+        private static readonly string _IntranetURL = ConfigurationManager.AppSettings["LYSms.IntranetURL"] ?? "http://203.0.113.20/Api/SmsApi/";
+        private static readonly string _InternetURL = ConfigurationManager.AppSettings["LYSms.InternetURL"] ?? "http://203.0.113.162:8070/SmsProxy/SendSms";
         public bool IsIntranet
         {
             get;
@@ -165,7 +167,7 @@ namespace OpenApi.Net
             {  
                 id = this._Send(count - 1);
                 
-                throw new LYNetException(response.GetValue<string>("error"));
+                if (id == 0) throw new LYNetException(response.GetValue<string>("error"));
             }
             else
             {
