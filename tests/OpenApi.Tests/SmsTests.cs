@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Net;
 using OpenApi.Net;
 using Xunit;
@@ -11,17 +12,50 @@ namespace OpenApi.Tests
     {
         private static readonly string Port = Environment.GetEnvironmentVariable("OPENAPI_SMS_PORT");
 
-        public SmsTests()
+        /// <summary>
+        /// Runs a test in a new AppDomain whose config is app.config with the stand-in's port (picked at each
+        /// run) in LYSms's addresses: Mono reads a domain's config once, so the test's own domain can't take it.
+        /// </summary>
+        private static void WithGateway(CrossAppDomainDelegate test)
         {
-            // The stand-in's port is picked at each run: write it into the addresses of app.config.
             Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             foreach (string key in new[] { "LYSms.IntranetURL", "LYSms.InternetURL" })
             {
                 KeyValueConfigurationElement setting = config.AppSettings.Settings[key];
                 setting.Value = new UriBuilder(setting.Value) { Port = int.Parse(Port) }.Uri.ToString();
             }
-            config.Save();
-            ConfigurationManager.RefreshSection("appSettings");
+            AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+            setup.ConfigurationFile = Path.Combine(Environment.GetEnvironmentVariable("TEST_TMP"), "sms.config");
+            config.SaveAs(setup.ConfigurationFile);
+
+            AppDomain domain = AppDomain.CreateDomain("SmsTests", null, setup);
+            try
+            {
+                Runner runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
+                string failure = runner.Run(test);
+                Assert.True(failure == null, failure);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        /// <summary>Runs the test in its domain and hands back its failure as text.</summary>
+        public class Runner : MarshalByRefObject
+        {
+            public string Run(CrossAppDomainDelegate test)
+            {
+                try
+                {
+                    test();
+                    return null;
+                }
+                catch (Exception e)
+                {
+                    return e.ToString();
+                }
+            }
         }
 
         /// <summary>The message as the gateway keeps it, in JSON.</summary>
@@ -36,29 +70,35 @@ namespace OpenApi.Tests
         [Fact]
         public void CreatesAndSendsOnBothRoutes()
         {
-            LYSms sms = new LYSms("SN-1", "tests") { Phone = "13800000000", Content = "created" };
-            Assert.Contains("\"State\": \"created\"", Kept(sms.CreateMessage()));
+            WithGateway(() =>
+            {
+                LYSms sms = new LYSms("SN-1", "tests") { Phone = "13800000000", Content = "created" };
+                Assert.Contains("\"State\": \"created\"", Kept(sms.CreateMessage()));
 
-            string sent = Kept(sms.Send10001("13800000001", "now", "OpenApi"));
-            Assert.Contains("\"State\": \"sent\"", sent);
-            Assert.Contains("\"Phone\": \"13800000001\"", sent);
-            Assert.Contains("\"SendMode\": \"Sms10001\"", sent);
-            string scheduled = Kept(sms.Send106("13800000002", "later", "OpenApi", DateTime.Now.AddDays(1)));
-            Assert.Contains("\"State\": \"scheduled\"", scheduled);
-            Assert.Contains("\"SendMode\": \"Sms106\"", scheduled);
+                string sent = Kept(sms.Send10001("13800000001", "now", "OpenApi"));
+                Assert.Contains("\"State\": \"sent\"", sent);
+                Assert.Contains("\"Phone\": \"13800000001\"", sent);
+                Assert.Contains("\"SendMode\": \"Sms10001\"", sent);
+                string scheduled = Kept(sms.Send106("13800000002", "later", "OpenApi", DateTime.Now.AddDays(1)));
+                Assert.Contains("\"State\": \"scheduled\"", scheduled);
+                Assert.Contains("\"SendMode\": \"Sms106\"", scheduled);
 
-            sms.IsIntranet = false;
-            string internet = Kept(sms.Send10001("13800000003", "now", "OpenApi", DateTime.Now.AddDays(-1)));
-            Assert.Contains("\"State\": \"sent\"", internet);
-            Assert.Contains("\"IsIntranet\": \"False\"", internet);
-            Assert.Contains("\"State\": \"scheduled\"", Kept(sms.Send106("13800000004", "later", "OpenApi", DateTime.Now.AddDays(1))));
+                sms.IsIntranet = false;
+                string internet = Kept(sms.Send10001("13800000003", "now", "OpenApi", DateTime.Now.AddDays(-1)));
+                Assert.Contains("\"State\": \"sent\"", internet);
+                Assert.Contains("\"IsIntranet\": \"False\"", internet);
+                Assert.Contains("\"State\": \"scheduled\"", Kept(sms.Send106("13800000004", "later", "OpenApi", DateTime.Now.AddDays(1))));
+            });
         }
 
         [Fact]
         public void GatewayErrorRaisesNetExceptionWithItsText()
         {
-            LYSms sms = new LYSms("SN-1", "tests");
-            Assert.Equal("Phone is required", Assert.Throws<LYNetException>(() => sms.Send10001("", "hello", "OpenApi")).Message);
+            WithGateway(() =>
+            {
+                LYSms sms = new LYSms("SN-1", "tests");
+                Assert.Equal("Phone is required", Assert.Throws<LYNetException>(() => sms.Send10001("", "hello", "OpenApi")).Message);
+            });
         }
     }
 }
