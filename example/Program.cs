@@ -17,7 +17,7 @@ namespace OpenApi.Example
             Console.WriteLine("Month of {0:yyyy-MM-dd}: {1:yyyy-MM-dd} to {2:yyyy-MM-dd}", day, day.GetFirstDate(), day.GetLastDate());
 
             LYMatrix matrix = LYMatrix.Create(new double[,] { { 4, 7 }, { 2, 6 } });
-            Console.WriteLine("Inverse of {0}: {1}", matrix.ToDisplayString(), matrix.Inverse().ToDisplayString());
+            Console.WriteLine("Inverse of\n{0}\nis\n{1}", matrix.ToDisplayString(), matrix.Inverse().ToDisplayString());
         }
     }
 }

@@ -230,10 +230,10 @@ namespace OpenApi
                         isDone = true;
                         break;
                     case LYConvertType.ReverseHex:
-                        // Reverses the caller's array in place, then falls through to
-                        // BitConverter.ToString, which gives dash-separated hex of the reversed
-                        // bytes.
-                        buffer.Reverse<byte>();
+                        // Reverses a copy, leaving the caller's array as it was, then falls
+                        // through to BitConverter.ToString, which gives dash-separated hex of the
+                        // reversed bytes.
+                        buffer = buffer.CopyReverse(0, 0);
                         break;
                     case LYConvertType.IP:
                         // IPAddress accepts 4 bytes for IPv4 or 16 bytes for IPv6.

@@ -81,12 +81,14 @@ namespace OpenApi
         public static T Eval<T>(LYCompilerParameter parameter, string source, object[] args)
         {
             // Only the short type name is emitted (Int32 for int), so T's namespace must be in
-            // Namespaces. This overwrites ResultTypeName on the parameter object passed in.
+            // Namespaces. ResultTypeName is set on the caller's parameter only while the code is
+            // generated.
             parameter.ResultTypeName = typeof(T).Name;
             source = _GenerateCode(parameter, source);
+            parameter.ResultTypeName = string.Empty;
             var results = _Compiler(parameter, source);
 
-            var type = results.CompiledAssembly.CreateInstance(parameter.ClassName);
+            var type = results.CompiledAssembly.CreateInstance((parameter.ClassNamespaces + "." + parameter.ClassName).TrimStart('.'));
             // args must match the generated parameter list in count and type; the method is looked
             // up by name only.
             return (T)type.GetType().GetMethod(parameter.MethodName).Invoke(type, args);
@@ -105,7 +107,7 @@ namespace OpenApi
             source = _GenerateCode(parameter, source);
             var results = _Compiler(parameter, source);
 
-            var type = results.CompiledAssembly.CreateInstance(parameter.ClassName);
+            var type = results.CompiledAssembly.CreateInstance((parameter.ClassNamespaces + "." + parameter.ClassName).TrimStart('.'));
             type.GetType().GetMethod(parameter.MethodName).Invoke(type, args);
         }
     }

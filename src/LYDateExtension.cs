@@ -75,9 +75,9 @@ namespace OpenApi
         {
             int i = (int)date.DayOfWeek;
             // Sunday to Wednesday go back to the Thursday of the previous calendar week. For
-            // example, Sunday (0) gives 3-0-7 = -4. Thursday to Saturday go back to this week's
-            // Thursday, so Saturday gives 6-4 = 2 days back. The result keeps the time of day.
-            var days = i < (int)DayOfWeek.Thursday ? ((int)DayOfWeek.Wednesday - i - 7) : (i - (int)DayOfWeek.Thursday);
+            // example, Sunday (0) gives 4-0-7 = -3. Thursday to Saturday go back to this week's
+            // Thursday, so Saturday gives 4-6 = 2 days back. The result keeps the time of day.
+            var days = i < (int)DayOfWeek.Thursday ? ((int)DayOfWeek.Thursday - i - 7) : ((int)DayOfWeek.Thursday - i);
             return date.AddDays(days);
         }
 

@@ -163,7 +163,7 @@ namespace OpenApi
             {
                 json = _CreateBaseJsonMessage(instance);
             }
-            else if (instanceType.Name == "<>f__AnonymousType1`2") // 匿名实体
+            else if (instanceType.Name.StartsWith("<>f__AnonymousType")) // 匿名实体
             {
                 json = _CreateObjectJsonMessage(instance);
             }

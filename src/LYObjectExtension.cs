@@ -60,6 +60,7 @@ namespace OpenApi
                 case "String":
                     value = _GetStringValue(objectValue);
                     break;
+                case "Decimal":
                 case "Double":
                 case "Single":
                 case "Byte":
@@ -71,10 +72,11 @@ namespace OpenApi
                 case "UInt64":
                     value = objectValue.ToString();
                     break;
-                // Decimal, enums, char and plain objects fall here and yield an empty string, not
-                // a JSON value.
+                // Enums and char are quoted; plain objects yield an empty string, not a JSON value.
                 default:
-                    if (objType.IsGenericType || objType.IsArray)
+                    if (objType.IsEnum || objType == typeof(char))
+                        value = string.Format("\"{0}\"", objectValue.ToString().WebEscape());
+                    else if (objType.IsGenericType || objType.IsArray)
                     {
                         value = _GetArrayValue(objectValue);
                     }

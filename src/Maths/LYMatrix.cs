@@ -221,7 +221,8 @@ namespace OpenApi.Maths
 
         private double _Norm(LYMatrix matrix)
         {
-            double result = 0;
+            // The empty minor of a 1x1 matrix has determinant 1.
+            double result = matrix.RowCount == 0 ? 1 : 0;
             if (matrix.RowCount == 1)
             {
                 result = matrix[0,0];
