@@ -73,6 +73,126 @@ namespace OpenApi.IO
     }
 
     /// <summary>
+    /// The file header that follows the PE signature, 20 bytes.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    struct LYPEFileHeader    // 20 Bytes -- IMAGE_FILE_HEADER
+    {
+        public LYPEMachineType Machine;
+        public UInt16 NumberOfSections;
+        public UInt32 TimeDateStamp;
+        public UInt32 PointerToSymbolTable;
+        public UInt32 NumberOfSymbols;
+        /// <summary>
+        /// The section table starts this many bytes after the end of the file header.
+        /// </summary>
+        public UInt16 SizeOfOptionalHeader;
+        public LYPECharacteristics Characteristics;
+    }
+
+    /// <summary>
+    /// The optional header of a 32-bit (PE32) file, 224 bytes.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    struct LYPEOptionalHeader32    // 224 Bytes -- IMAGE_OPTIONAL_HEADER32
+    {
+        public UInt16 Magic;
+        public Byte MajorLinkerVersion;
+        public Byte MinorLinkerVersion;
+        public UInt32 SizeOfCode;
+        public UInt32 SizeOfInitializedData;
+        public UInt32 SizeOfUninitializedData;
+        public UInt32 AddressOfEntryPoint;
+        public UInt32 BaseOfCode;
+        public UInt32 BaseOfData;
+        public UInt32 ImageBase;
+        public UInt32 SectionAlignment;
+        public UInt32 FileAlignment;
+        public UInt16 MajorOperatingSystemVersion;
+        public UInt16 MinorOperatingSystemVersion;
+        public UInt16 MajorImageVersion;
+        public UInt16 MinorImageVersion;
+        public UInt16 MajorSubsystemVersion;
+        public UInt16 MinorSubsystemVersion;
+        public UInt32 Win32VersionValue;
+        public UInt32 SizeOfImage;
+        public UInt32 SizeOfHeaders;
+        public UInt32 CheckSum;
+        public LYPESubsystem Subsystem;
+        public UInt16 DllCharacteristics;
+        public UInt32 SizeOfStackReserve;
+        public UInt32 SizeOfStackCommit;
+        public UInt32 SizeOfHeapReserve;
+        public UInt32 SizeOfHeapCommit;
+        public UInt32 LoaderFlags;
+        public UInt32 NumberOfRvaAndSizes;
+        /// <summary>
+        /// Entry 2 locates the resources.
+        /// </summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+        public LYPEDataDirectory[] DataDirectory;
+    }
+
+    /// <summary>
+    /// The optional header of a 64-bit (PE32+) file, 240 bytes: no BaseOfData, and 8-byte image
+    /// base, stack and heap sizes.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    struct LYPEOptionalHeader64    // 240 Bytes -- IMAGE_OPTIONAL_HEADER64
+    {
+        public UInt16 Magic;
+        public Byte MajorLinkerVersion;
+        public Byte MinorLinkerVersion;
+        public UInt32 SizeOfCode;
+        public UInt32 SizeOfInitializedData;
+        public UInt32 SizeOfUninitializedData;
+        public UInt32 AddressOfEntryPoint;
+        public UInt32 BaseOfCode;
+        public UInt64 ImageBase;
+        public UInt32 SectionAlignment;
+        public UInt32 FileAlignment;
+        public UInt16 MajorOperatingSystemVersion;
+        public UInt16 MinorOperatingSystemVersion;
+        public UInt16 MajorImageVersion;
+        public UInt16 MinorImageVersion;
+        public UInt16 MajorSubsystemVersion;
+        public UInt16 MinorSubsystemVersion;
+        public UInt32 Win32VersionValue;
+        public UInt32 SizeOfImage;
+        public UInt32 SizeOfHeaders;
+        public UInt32 CheckSum;
+        public LYPESubsystem Subsystem;
+        public UInt16 DllCharacteristics;
+        public UInt64 SizeOfStackReserve;
+        public UInt64 SizeOfStackCommit;
+        public UInt64 SizeOfHeapReserve;
+        public UInt64 SizeOfHeapCommit;
+        public UInt32 LoaderFlags;
+        public UInt32 NumberOfRvaAndSizes;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+        public LYPEDataDirectory[] DataDirectory;
+    }
+
+    /// <summary>
+    /// One entry of the section table, 40 bytes: where a section lies in memory and in the file.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    struct LYPESectionHeader    // 40 Bytes -- IMAGE_SECTION_HEADER
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+        public Byte[] Name;
+        public UInt32 VirtualSize;
+        public UInt32 VirtualAddress;
+        public UInt32 SizeOfRawData;
+        public UInt32 PointerToRawData;
+        public UInt32 PointerToRelocations;
+        public UInt32 PointerToLinenumbers;
+        public UInt16 NumberOfRelocations;
+        public UInt16 NumberOfLinenumbers;
+        public LYPESectionCharacteristics Characteristics;
+    }
+
+    /// <summary>
     /// Backed by ushort to match the two-byte machine field in the file header.
     /// </summary>
     enum LYPEMachineType : ushort
