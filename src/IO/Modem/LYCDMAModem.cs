@@ -32,9 +32,9 @@ namespace OpenApi.IO.Modem
             if (message.IsIncludeChinese())
             {
                 byte[] messageByte = Encoding.BigEndianUnicode.GetBytes(message);
-                // Turns the UTF-16 big-endian bytes into characters one per byte via gb2312, so
-                // that writing with gb2312 below sends the raw bytes.
-                message = Encoding.GetEncoding("gb2312").GetString(messageByte);      //发送中文
+                // Turns the UTF-16 big-endian bytes into characters one per byte via Latin-1, so
+                // that writing with Latin-1 below sends the raw bytes.
+                message = Encoding.GetEncoding("iso-8859-1").GetString(messageByte);      //发送中文
 
                 // A Unicode message ends in a two-byte sequence, keeping the terminator aligned to
                 // the 16-bit characters.
@@ -46,7 +46,7 @@ namespace OpenApi.IO.Modem
 
             // The port encoding must match the one used to build the message, or the byte form is
             // lost.
-            this._Port.Encoding = Encoding.GetEncoding("gb2312");
+            this._Port.Encoding = Encoding.GetEncoding("iso-8859-1");
             this._Port.Write(command);
         }
 

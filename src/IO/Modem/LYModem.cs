@@ -17,8 +17,8 @@ namespace OpenApi.IO.Modem
 
         protected override void _InitModem()
         {
-            // Fails if the dial-tone message is not seen within 10 seconds.
-            if (!this.WaitForMessage("NO DIALTONE", 10000)) { throw new LYIOException("没有拨号音"); }
+            // Fails if the modem reports no dial tone within 10 seconds.
+            if (this.WaitForMessage("NO DIALTONE", 10000)) { throw new LYIOException("没有拨号音"); }
         }
 
         protected override void _HandUp() { this._Write("ATH0"); }
@@ -34,7 +34,7 @@ namespace OpenApi.IO.Modem
         {
             // Opens the port if needed and, unlike ClearSMS, leaves it open afterwards.
             if (!this._Port.IsOpen) { this._Port.Open(); }
-            this._Write("M0");
+            this._Write("ATM0");
         }
 
         /// <summary>

@@ -43,6 +43,8 @@ namespace OpenApi.IO.Modem
         protected LYModemBase(string portName, int baudRate)
         {
             this._Port = new SerialPort(portName, baudRate);
+            // The reader thread reads in short slices, so that it sees the port closed.
+            this._Port.ReadTimeout = 100;
             this.State = LYModemState.Closed;
         }
         #endregion
@@ -61,10 +63,14 @@ namespace OpenApi.IO.Modem
         /// </summary>
         public void Open()
         {
-            if (!this._Port.IsOpen) { this._Port.Open(); }
-            this.State = LYModemState.Opened;
             lock (this._Received)
             {
+                if (!this._Port.IsOpen)
+                {
+                    this._Port.Open();
+                    this._Received.Clear();
+                    this.State = LYModemState.Opened;
+                }
                 // Mono never raises SerialPort.DataReceived, so the port is read here.
                 if (this._Reader == null)
                 {
@@ -79,8 +85,12 @@ namespace OpenApi.IO.Modem
         /// </summary>
         public void Close()
         {
-            if (this._Port.IsOpen) { this._Port.Close(); }
-            this.State = LYModemState.Closed;
+            lock (this._Received)
+            {
+                if (this._Port.IsOpen) { this._Port.Close(); }
+                this.State = LYModemState.Closed;
+                Monitor.PulseAll(this._Received);
+            }
         }
 
         /// <summary>
@@ -95,21 +105,29 @@ namespace OpenApi.IO.Modem
         private void _Read()
         {
             byte[] buffer = new byte[1024];
-            while (this._Port.IsOpen)
+            while (true)
             {
-                int count;
+                int count = 0;
                 try { count = this._Port.BaseStream.Read(buffer, 0, buffer.Length); }
-                catch { break; }
-                if (count <= 0) { continue; }
-                string text = this._Port.Encoding.GetString(buffer, 0, count);
+                catch (TimeoutException) { }
+                catch (Exception) { if (this._Port.IsOpen) { lock (this._Received) { this._Reader = null; } return; } }
+                if (count > 0)
+                {
+                    string text = this._Port.Encoding.GetString(buffer, 0, count);
+                    // Raised first, so that a handler has seen the text that ends a WaitForMessage.
+                    if (this.DataReceived != null) { this.DataReceived(this, new LYModemDataReceivedEventArgs(text)); }
+                    lock (this._Received)
+                    {
+                        this._Received.Append(text);
+                        Monitor.PulseAll(this._Received);
+                    }
+                }
                 lock (this._Received)
                 {
-                    this._Received.Append(text);
-                    Monitor.PulseAll(this._Received);
+                    // Open may have opened the port again meanwhile: then this thread reads on.
+                    if (!this._Port.IsOpen) { this._Reader = null; return; }
                 }
-                if (this.DataReceived != null) { this.DataReceived(this, new LYModemDataReceivedEventArgs(text)); }
             }
-            lock (this._Received) { this._Reader = null; }
         }
 
         /// <summary>
@@ -117,10 +135,9 @@ namespace OpenApi.IO.Modem
         /// </summary>
         /// <param name="text">等待的文本。</param>
         /// <param name="milliseconds">最长等待的毫秒数。</param>
-        /// <returns>在时限内收到该文本时为 True，否则为 False。</returns>
+        /// <returns>在时限内收到该文本时为 True；超时或串口关闭时为 False。</returns>
         public bool WaitForMessage(string text, int milliseconds)
         {
-            if (!this._Port.IsOpen) { this.Open(); }
             DateTime stop = DateTime.Now.AddMilliseconds(milliseconds);
             lock (this._Received)
             {
@@ -134,7 +151,7 @@ namespace OpenApi.IO.Modem
                         return true;
                     }
                     TimeSpan left = stop - DateTime.Now;
-                    if (left <= TimeSpan.Zero) { return false; }
+                    if (left <= TimeSpan.Zero || !this._Port.IsOpen) { return false; }
                     Monitor.Wait(this._Received, left);
                 }
             }
@@ -148,10 +165,11 @@ namespace OpenApi.IO.Modem
         public void Dial(string phone)
         {
             this.Open();
-            if (this.DialStart != null) { this.DialStart(this, EventArgs.Empty); }
             this.State = LYModemState.Dialing;
-            this._InitModem();
+            if (this.DialStart != null) { this.DialStart(this, EventArgs.Empty); }
             this._Dial(phone);
+            // After the dial command, since the Hayes modem's check waits for its answer.
+            this._InitModem();
             if (this.DialCompleted != null) { this.DialCompleted(this, EventArgs.Empty); }
         }
 
