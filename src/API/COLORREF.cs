@@ -9,21 +9,21 @@ namespace OpenApi.API
     internal struct COLORREF
     {
         /// <summary>
-        /// 不使用
+        /// 红色
         /// </summary>
-        public byte Unused;
-        /// <summary>
-        /// 蓝色
-        /// </summary>
-        public byte Blue;
+        public byte Red;
         /// <summary>
         /// 绿色
         /// </summary>
         public byte Green;
         /// <summary>
-        /// 红色
+        /// 蓝色
         /// </summary>
-        public byte Red;
+        public byte Blue;
+        /// <summary>
+        /// 不使用
+        /// </summary>
+        public byte Unused;
 
         /// <summary>
         /// 构造一个指定颜色的新实例
@@ -33,8 +33,8 @@ namespace OpenApi.API
         /// <param name="blue"></param>
         public COLORREF(byte red, byte green, byte blue)
         {
-            // Field order is Unused, Blue, Green, Red. Packed little-endian in sequence, this
-            // gives a 32-bit value laid out for the native COLORREF.
+            // Field order is Red, Green, Blue, Unused. Packed little-endian in sequence, this
+            // gives the native COLORREF value 0x00BBGGRR.
             this.Unused = 0;
             this.Blue = blue;
             this.Green = green;
