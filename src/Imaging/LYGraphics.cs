@@ -110,7 +110,7 @@ namespace OpenApi.Imaging
         /// </summary>
         void _Fill(GraphicsPath path, LYStyle style)
         {
-            if (style.FillBlend.Mode == LYBlendMode.None)
+            if (style.FillBlend.Mode == LYBlendMode.Solid)
             {
                 if (!style.BackgroundColor.IsEmptyOrTransparent())
                 {

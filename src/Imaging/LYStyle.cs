@@ -121,7 +121,7 @@ namespace OpenApi.Imaging
             this.SmoothingMode = SmoothingMode.HighQuality;
 
             this.BackgroundColor = Color.Transparent;
-            this.FillBlend = new LYBlendStyle(LYBlendMode.Solid);
+            this.FillBlend = new LYBlendStyle(LYBlendMode.Solid, 0);
 
 
             this.Layout = LYImageLayout.None;
@@ -326,7 +326,7 @@ namespace OpenApi.Imaging
 
 
             //修改背景色
-            if (fillMode == LYFillMode.Simple)
+            if (fillMode == LYFillMode.Solid)
             {
                 style.FillBlend.Mode = LYBlendMode.Solid;
                 style.BackgroundColor = baseColor;

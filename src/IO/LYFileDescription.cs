@@ -1,0 +1,44 @@
+using System;
+
+namespace OpenApi.IO
+{
+    /// <summary>
+    /// 文件类型的说明与图标位置
+    /// </summary>
+    public class LYFileDescription
+    {
+        /// <summary>
+        /// 文件类型说明
+        /// </summary>
+        public string TypeDescription { get; private set; }
+
+        /// <summary>
+        /// 图标所在的文件
+        /// </summary>
+        public string IconFile { get; private set; }
+
+        /// <summary>
+        /// 图标序号，负数表示图标的资源编号
+        /// </summary>
+        public int IconIndex { get; private set; }
+
+        /// <summary>
+        /// 构造函数
+        /// </summary>
+        /// <param name="typeDescription">文件类型说明</param>
+        /// <param name="iconLocation">注册表中的图标位置，格式为"文件,序号"，没有序号时为0</param>
+        public LYFileDescription(string typeDescription, string iconLocation)
+        {
+            this.TypeDescription = typeDescription;
+            iconLocation = iconLocation ?? string.Empty;
+            int index = 0;
+            int comma = iconLocation.LastIndexOf(',');
+            if (comma >= 0 && int.TryParse(iconLocation.Substring(comma + 1).Trim(), out index))
+            {
+                iconLocation = iconLocation.Substring(0, comma);
+            }
+            this.IconFile = iconLocation.Trim().Trim('"');
+            this.IconIndex = index;
+        }
+    }
+}
