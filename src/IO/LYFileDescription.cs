@@ -1,9 +1,7 @@
-using System;
-
 namespace OpenApi.IO
 {
     /// <summary>
-    /// 文件类型的说明与图标位置
+    /// 文件类型的说明和图标位置
     /// </summary>
     public class LYFileDescription
     {
@@ -18,7 +16,7 @@ namespace OpenApi.IO
         public string IconFile { get; private set; }
 
         /// <summary>
-        /// 图标序号，负数表示图标的资源编号
+        /// 图标的索引(负数为资源 ID)
         /// </summary>
         public int IconIndex { get; private set; }
 
@@ -26,13 +24,14 @@ namespace OpenApi.IO
         /// 构造函数
         /// </summary>
         /// <param name="typeDescription">文件类型说明</param>
-        /// <param name="iconLocation">注册表中的图标位置，格式为"文件,序号"，没有序号时为0</param>
+        /// <param name="iconLocation">注册表中的图标位置，形如 "路径,索引"</param>
         public LYFileDescription(string typeDescription, string iconLocation)
         {
             this.TypeDescription = typeDescription;
             iconLocation = iconLocation ?? string.Empty;
-            int index = 0;
+
             int comma = iconLocation.LastIndexOf(',');
+            int index = 0;
             if (comma >= 0 && int.TryParse(iconLocation.Substring(comma + 1).Trim(), out index))
             {
                 iconLocation = iconLocation.Substring(0, comma);
