@@ -694,9 +694,10 @@ namespace OpenApi.Imaging
         /// </summary>
         void _FillNone(Image image, GraphicsPath path)
         {
-            LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
-            using (TextureBrush brush = new TextureBrush(image, WrapMode.Clamp))
+            // The clipped bitmap starts at the path's top-left corner, and so does the brush.
+            using (TextureBrush brush = new TextureBrush(LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter), WrapMode.Clamp))
             {
+                brush.TranslateTransform(path.ToRectangle().X, path.ToRectangle().Y);
                 this.Graphics.FillPath(brush, path);
             }
         }
@@ -705,6 +706,7 @@ namespace OpenApi.Imaging
         {
             using (TextureBrush brush = new TextureBrush(LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter), WrapMode.Tile))
             {
+                brush.TranslateTransform(path.ToRectangle().X, path.ToRectangle().Y);
                 this.Graphics.FillPath(brush, path);
             }
         }
@@ -720,6 +722,7 @@ namespace OpenApi.Imaging
             {
                 using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Clamp))
                 {
+                    brush.TranslateTransform(rect.X, rect.Y);
                     this.Graphics.FillPath(brush, path);
                 }
             }
@@ -763,8 +766,7 @@ namespace OpenApi.Imaging
         /// The image is clipped, and optionally zoomed, only when it exceeds the path bounds in
         /// both dimensions; otherwise it keeps its size and may spill past the path. Alignment is
         /// read from the ContentAlignment name: the Top, Middle or Bottom prefix sets Y, and the
-        /// Left, Center or Right suffix sets X. The original image is what gets drawn, scaled into
-        /// rect2, which has the processed bitmap's size.
+        /// Left, Center or Right suffix sets X. The processed bitmap is drawn at its own size.
         /// </summary>
         public RectangleF DrawImage(Image image, GraphicsPath path, ContentAlignment align, bool allowZoom, float opacity)
         {
@@ -821,7 +823,7 @@ namespace OpenApi.Imaging
                 ColorMatrix cm = new ColorMatrix(matrix);
                 att.SetColorMatrix(cm);
             }
-            this.Graphics.DrawImage(image, Rectangle.Truncate(rect2), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, att);
+            this.Graphics.DrawImage(bitmap, Rectangle.Truncate(rect2), 0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel, att);
             return rect2;
         }
 

@@ -110,6 +110,9 @@ namespace OpenApi.Imaging
                 case LYFileType.CSIDL:
                     groups = _ReadIconFromCSIDL();
                     break;
+                case LYFileType.Folder:
+                    groups = _ReadIconFromFolder(fileName);
+                    break;
                 default:
                     groups = _ReadIconFromOther(fileName, fileType);
                     break;

@@ -119,6 +119,8 @@ namespace OpenApi.Imaging
             if (image == null) throw new ArgumentNullException("image");
 
             Graphics gp = Graphics.FromImage(image);
+            // The new pixels replace the old ones instead of being blended over them.
+            gp.CompositingMode = CompositingMode.SourceCopy;
             ImageAttributes attributes = new ImageAttributes();
 
             // Removes any colour key so that only the matrix affects the pixels.
@@ -267,19 +269,16 @@ namespace OpenApi.Imaging
             // image on both axes.
             if (rect.Width > image.Width && rect.Height > image.Height) return image;
 
-            // The size includes the box offset, so the crop covers from the origin to the far edge
-            // of the path. Example: a 50x40 box at (10,20) gives 60x60.
-            SizeF size = new SizeF(rect.Width + rect.Left, rect.Height + rect.Top);
-            rect = _GetClipRectangle(image, size, align);
-
+            // The crop has the size of the path's box, and the new bitmap's origin stands for the
+            // box's top-left corner. Example: a 50x40 box at (10,20) gives 50x40.
             Region region = new Region(path);
+            region.Translate(-rect.X, -rect.Y);
+            rect = _GetClipRectangle(image, rect.Size, align);
+
             Bitmap bitmap = new Bitmap((int)rect.Width, (int)rect.Height);
 
             LYGraphics gp = LYGraphics.FromImage(bitmap);
 
-            // Moves the clip region into the new bitmap's coordinates to match the shifted source
-            // rectangle.
-            region.Translate(-rect.X, -rect.Y);
             gp.Graphics.SetClip(region, CombineMode.Intersect);
             gp.Graphics.DrawImage(image, 0, 0, rect, GraphicsUnit.Pixel);
 

@@ -103,7 +103,7 @@ namespace OpenApi.Imaging
         /// </summary>
         /// <param name="img">图像</param>
         /// <param name="base64">BASE64格式的文本</param>
-        public static void FromBase64(this Image img, string base64)
+        public static Image FromBase64(this Image img, string base64)
         {
             // Splits on commas; anything before the first comma is treated as a data URI header.
             string[] datas = base64.Split(new char[] { ',' });
@@ -134,9 +134,8 @@ namespace OpenApi.Imaging
                 value = datas[0];
             }
 
-            // Assigning to the parameter only changes the local reference, so the caller's image
-            // is left as it was. Invalid base64 text throws a FormatException.
-            img = Image.FromStream(new MemoryStream(Convert.FromBase64String(value)));
+            // Invalid base64 text throws a FormatException.
+            return Image.FromStream(new MemoryStream(Convert.FromBase64String(value)));
         }
 
         /// <summary>

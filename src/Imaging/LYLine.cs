@@ -348,8 +348,8 @@ namespace OpenApi.Imaging
         /// <param name="style">绘制的样式</param>
         public void Draw(LYGraphics g, LYLineStyle style)
         {
-            // A zero-length line is still drawn unless the border style is None.
-            if (style.BorderLineStyle == LYBorderLineStyle.None && Length <= 0) return;
+            // Nothing is drawn for a zero-length line or a border style of None.
+            if (style.BorderLineStyle == LYBorderLineStyle.None || Length <= 0) return;
 
             LYLine line = new LYLine(P1, P2);
             this._Draw(g, line, style);

@@ -320,9 +320,32 @@ BOOL SHGetPathFromIDListW(PIDL pidl, WCHAR *path)
     return TRUE;
 }
 
+/* A folder's icon location is the "file,index" that IconResource names in the [.ShellClassInfo]
+   section of its desktop.ini, when it has one. */
+static void folderIcon(const char *folder, WCHAR *file, int *index)
+{
+    char name[4096], line[4096];
+    int section = 0;
+    snprintf(name, sizeof name, "%s/desktop.ini", folder);
+    FILE *ini = fopen(name, "r");
+    while (ini && fgets(line, sizeof line, ini)) {
+        line[strcspn(line, "\r\n")] = 0;
+        if (*line == '[') section = !strcasecmp(line, "[.ShellClassInfo]");
+        else if (section && !strncasecmp(line, "IconResource=", 13)) {
+            char *comma = strrchr(line, ',');
+            *index = comma ? atoi(comma + 1) : 0;
+            if (comma) *comma = 0;
+            u2w(line + 13, file, MAX_PATH);
+            break;
+        }
+    }
+    if (ini) fclose(ini);
+}
+
 /* With SHGFI_SYSICONINDEX gives the system image list (a handle for each size) even when the
    path is "", otherwise nonzero when the item exists. Folders have index 3, files 0; only a file
-   that holds icons (.ico, .exe, .dll) is its own icon location. */
+   that holds icons (.ico, .exe, .dll) is its own icon location, and a folder may name one in its
+   desktop.ini. */
 void *SHGetFileInfoW(const void *item, DWORD fileAttributes, SHFILEINFOW *info, UINT size, UINT flags)
 {
     char path[4096];
@@ -355,6 +378,7 @@ void *SHGetFileInfoW(const void *item, DWORD fileAttributes, SHFILEINFOW *info, 
         int own = !folder && dot && (!strcasecmp(dot, ".ico") || !strcasecmp(dot, ".exe") || !strcasecmp(dot, ".dll"));
         u2w(own ? path : "", info->szDisplayName, MAX_PATH);
         info->iIcon = 0;
+        if (folder) folderIcon(path, info->szDisplayName, &info->iIcon);
     }
     return list ? list : (void *)1;
 }
