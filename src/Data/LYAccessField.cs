@@ -19,11 +19,8 @@ namespace OpenApi.Data
         public LYAccessField(string name, Type type, int size) : 
             base(name, type, size) { }
 
-        /// <summary>
-        /// The size argument is not passed to the base constructor.
-        /// </summary>
         public LYAccessField(string name, Type type, int size, int decimalSize, bool allowNull) : 
-            base(name, type, decimalSize, allowNull) { }
+            base(name, type, size, decimalSize, allowNull) { }
 
         public LYAccessField(string name, Type type, int size, bool allowNull)
             : base(name, type, size, allowNull) { }
@@ -46,7 +43,7 @@ namespace OpenApi.Data
                 case "Int32":
                     ntName = "Int";
                     break;
-                case "Float":
+                case "Single":
                     ntName = "Real";
                     break;
                 case "Double":

@@ -157,7 +157,7 @@ namespace OpenApi.Data
         /// <returns>克隆的实例</returns>
         public override ILYDB Clone()
         {
-            return new LYAccess(Connection.Clone());
+            return new LYExcel(Connection.Clone());
         }
 
         /// <summary>

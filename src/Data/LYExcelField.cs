@@ -73,7 +73,7 @@ namespace OpenApi.Data
                 break;
             case "Int16":
             case "Int32":
-            case "Float":
+            case "Single":
             case "Double":
             case "Decimal":
             case "DateTime":

@@ -225,12 +225,9 @@ namespace OpenApi.Data
         {
         }
 
-        /// <summary>
-        /// The size argument is not passed on to the base class.
-        /// </summary>
         public LYSqlServerField(string name, Type type, int size,
             int decimalSize, bool allowNull)
-            : base(name, type, decimalSize, allowNull)
+            : base(name, type, size, decimalSize, allowNull)
         {
         }
 

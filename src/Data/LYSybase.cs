@@ -1,7 +1,41 @@
 using System.Data.OleDb;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 namespace OpenApi.Data
 {
+    /// <summary>
+    /// Sybase 数据库对象，Sybase ASE 与 SqlServer 同用 Transact-SQL
+    /// </summary>
+    public class LYSybase : LYSqlServer
+    {
+        /// <summary>
+        /// 用指定的连接对象构造一个 LYSybase 对象
+        /// </summary>
+        /// <param name="connection">连接对象</param>
+        public LYSybase(LYConnection connection)
+            : base(connection)
+        {
+        }
+
+        /// <summary>
+        /// 获取数据库登陆用户名
+        /// </summary>
+        protected override string _GetDbUser()
+        {
+            // The Sybase connection strings name the user as "User id=...;".
+            Match m = new Regex("User id=(\\S*?);", RegexOptions.IgnoreCase).Match(Connection.ConnectionString);
+            return m.Success ? m.Groups[1].Value : string.Empty;
+        }
+
+        /// <summary>
+        /// 数据库克隆方法,可以通过当前数据库的复制自动构造一个全新的数据库
+        /// </summary>
+        public override ILYDB Clone()
+        {
+            return new LYSybase(this.Connection.Clone());
+        }
+    }
+
     /// <summary>
     /// 基于OLEDB的15版本以上的连接对象,如果连接12 以下的版本,可使用 LYSybaseConnection 对象
     /// </summary>
