@@ -827,9 +827,15 @@ namespace OpenApi.Data
     #region 新增方法
     public abstract int Insert(string command);
     public abstract int Insert(string command, DbParameter[] parameters);
+    /// <summary>
+    /// 获取直接继承 LYDBBase 的数据库类型，例如 LYSybase 为 LYSqlServer，LYDataEntity 按它查找字段类型
+    /// </summary>
     public System.Type GetBaseType()
     {
-      return GetType();
+      System.Type type = GetType();
+      while (type.BaseType != typeof(LYDBBase))
+        type = type.BaseType;
+      return type;
     }
     #endregion
   }

@@ -131,6 +131,9 @@ namespace OpenApi.Tests
             Assert.IsType<LYSybase>(db);
             Assert.IsType<LYSybase>(db.Clone());
             _EntityJobs(db);
+            // The entity finds its field class through the database class under LYDBBase.
+            Assert.True(db.DropTable("PERSON"));
+            Assert.True(new LYDataEntity<SqlPerson>(db).CreateTable());
         }
 
         [Fact]
