@@ -256,15 +256,23 @@ namespace OpenApi.Data
         /// </summary>
         public string CreateCommentDDL()
         {
+            return _CreateCommentDDL().ConvertAll(c => string.Format(" {0};", c)).Join();
+        }
+
+        /// <summary>
+        /// One Comment on Column statement for each field with a comment, each run on its own.
+        /// </summary>
+        List<string> _CreateCommentDDL()
+        {
             List<string> cs = new List<string>();
 
             this.Fields.ForEach(f => 
             {
                 if (!string.IsNullOrEmpty(f.Comment))
-                    cs.Add(string.Format(" Comment on Column \"{0}\".\"{1}\" is '{2}';",this.Name.ToUpper(),f.Name.ToUpper(),f.Comment.Replace("'", "''")));
+                    cs.Add(string.Format("Comment on Column \"{0}\".\"{1}\" is '{2}'",this.Name.ToUpper(),f.Name.ToUpper(),f.Comment.Replace("'", "''")));
             });
 
-            return cs.Join();        
+            return cs;
         }
 
         public string CreateDDL()
@@ -285,9 +293,6 @@ namespace OpenApi.Data
             if (this.Partition != null && !string.IsNullOrEmpty(this.Partition.FieldName))
                 ps.Add(this.Partition.CreateDDL(this.Subpartition));
 
-            // The comment statements are appended after the CREATE TABLE text in the same string.
-            ps.Add(this.CreateCommentDDL());
-
             return ps.Join();        
         }
 
@@ -300,6 +305,8 @@ namespace OpenApi.Data
             { 
                 string ddl = CreateDDL();
                 db.Execute(ddl);            
+                // Comments are statements of their own, run after the CREATE TABLE.
+                _CreateCommentDDL().ForEach(c => db.Execute(c));
             }
         }
 

@@ -219,9 +219,7 @@ namespace OpenApi.Data
         /// <returns>适合该DB的格式数据</returns>
         public override string DateTimeToString(DateTime value)
         {
-            // The format mask expects yyyy-mm-dd hh24:mi:ss, but ToString() follows the current
-            // culture, so the text fits the mask only under a matching culture.
-            return string.Format("to_date('{0}','yyyy-mm-dd hh24:mi:ss')", value.ToString());
+            return string.Format("to_date('{0}','yyyy-mm-dd hh24:mi:ss')", value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -347,7 +345,7 @@ namespace OpenApi.Data
                 if (string.IsNullOrEmpty(home))
                 {
                     string regKey = @"LocalMachine/Software/Oracle";
-                    var keys = LYRegistry.GetKeyNames(regKey);
+                    var keys = LYRegistry.GetSubKeys(regKey);
                     // Throws when the key has no subkeys.
                     regKey += "/" + keys[0];
                     home = LYRegistry.GetValue(regKey, "Oracle_Home");
@@ -370,7 +368,7 @@ namespace OpenApi.Data
                 string file = reader.ReadToEnd();
 
                 //匹配数据库名称
-                Regex regex = new Regex(@"^(\S+) *=[\s\S]+?\)", RegexOptions.Multiline);
+                Regex regex = new Regex(@"^([^\s=]+) *=[\s\S]+?\)", RegexOptions.Multiline);
                 foreach (Match match in regex.Matches(file))
                 {
                     result.Add(match.Groups[1].Value);

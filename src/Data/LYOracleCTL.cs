@@ -308,13 +308,10 @@ namespace OpenApi.Data
 
             Fields = new List<LYOracleField>();
             List<LYDataFieldAttribute> fields = new List<LYDataFieldAttribute>();
-            // The fields are added only when Get returns false.
-            if (!LYAttributeDictionary.Get<LYDataFieldAttribute, T>(fields))
+            LYAttributeDictionary.Get<LYDataFieldAttribute, T>(fields);
+            foreach (var field in fields)
             {
-                foreach (var field in fields)
-                {
-                    Fields.Add(new LYOracleField(field.Name, field.Type));
-                }
+                Fields.Add(new LYOracleField(field.Name, field.Type));
             }
             BeginCreate();
             entities.ForEach(entity =>
