@@ -11,7 +11,7 @@ using MySqlConnector;
 namespace Oracle.DataAccess.Client
 {
     /// <summary>
-    /// Oracle连接：Data Source为TNS别名（在TNS_ADMIN或ORACLE_HOME\Network\Admin的tnsnames.ora中查找）
+    /// Oracle连接：Data Source为TNS别名（在TNS_ADMIN或ORACLE_HOME/network/admin的tnsnames.ora中查找）
     /// 或DESCRIPTION（HOST、PORT、SID或SERVICE_NAME），SID即MariaDB的数据库
     /// </summary>
     public sealed class OracleConnection : DbConnection
@@ -92,6 +92,15 @@ create or replace view user_sequences as select upper(table_name) SEQUENCE_NAME
         public override void Close()
         {
             Connection.Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Connection.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
