@@ -43,7 +43,7 @@ namespace OpenApi.Tests
     {
         static string _Env(string name)
         {
-            return Environment.GetEnvironmentVariable(name == "SID" ? "OPENAPI_ORACLE_SID" : "OPENAPI_MYSQL_" + name);
+            return name == "SID" ? Environment.GetEnvironmentVariable("OPENAPI_ORACLE_SID") : MariaDb.Get(name);
         }
 
         static LYOracle _Open()
@@ -59,7 +59,7 @@ namespace OpenApi.Tests
                 new LYOracleConnection("OPENAPI", _Env("USER"), _Env("PASSWORD")),
                 new LYOracleConnection(_Env("HOST"), int.Parse(_Env("PORT")), _Env("SID"), _Env("USER"), _Env("PASSWORD")),
                 new LYOracleConnection(new List<LYOracleHost> { new LYOracleHost(_Env("HOST"), int.Parse(_Env("PORT"))) }, _Env("SID"), _Env("USER"), _Env("PASSWORD")),
-                new LYConnection("OpenApiOracle"),
+                new LYConnection("oracle"),
             };
             foreach (LYConnection connection in connections)
             {
