@@ -78,31 +78,18 @@ namespace OpenApi.Data
         /// <returns>数据库转换语句组件</returns>
         protected override DbCommand _CreateCommand(string command, CommandType type, DbParameter[] parameters)
         {
-            // Inside a transaction the shared transaction command is reused, so its text and
-            // parameters are overwritten on every call.
-            DbCommand result = _TransactionCommand;
-            if (result == null)
-            {
-                result = Connection.CreateCommand();
+            // Each call gets a command of its own, as in LYDBBase, which joins a running transaction.
+            DbCommand result = base._CreateCommand(command, type, parameters);
 
-                //默认为false
-                //如果此属性为 False （属性的默认值），则连接对象使用 SQL 语句中使用的位置参数传递参数值。
-                //如果此属性为 True ，则驱动程序使用 OracleParameter 对象 ParameterName 属性中的名称绑定参数值，而不使用参数的位置。
-                System.Reflection.PropertyInfo prop = result.GetType().GetProperty("BindByName");
-                // BindByName is set by reflection, so the code works with command types that lack
-                // the property; the names then bind, not the positions.
-                if (prop != null)
-                {
-                    prop.SetValue(result, true, null);
-                }
-            }
-            result.CommandType = type;
-            result.CommandText = command;
-            // Clears any parameters left from a reused command before adding the new ones.
-            result.Parameters.Clear();
-            if (parameters != null && parameters.Length > 0)
+            //默认为false
+            //如果此属性为 False （属性的默认值），则连接对象使用 SQL 语句中使用的位置参数传递参数值。
+            //如果此属性为 True ，则驱动程序使用 OracleParameter 对象 ParameterName 属性中的名称绑定参数值，而不使用参数的位置。
+            System.Reflection.PropertyInfo prop = result.GetType().GetProperty("BindByName");
+            // BindByName is set by reflection, so the code works with command types that lack
+            // the property; the names then bind, not the positions.
+            if (prop != null)
             {
-                result.Parameters.AddRange(parameters);
+                prop.SetValue(result, true, null);
             }
             return result;
         }

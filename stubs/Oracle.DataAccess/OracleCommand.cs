@@ -64,6 +64,13 @@ namespace Oracle.DataAccess.Client
 
         protected override DbParameterCollection DbParameterCollection { get { return _Command.Parameters; } }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _Command.Dispose();
+            base.Dispose(disposing);
+        }
+
         protected override DbTransaction DbTransaction
         {
             get { return _Command.Transaction; }

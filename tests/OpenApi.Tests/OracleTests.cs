@@ -90,6 +90,11 @@ namespace OpenApi.Tests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
+            LYDBContext context = new LYDBContext(db);
+            context.CreateEntity<OraUser>().Execute("update {table} set NAME='x' where ID=3");
+            context.CreateEntity<OraUser>().Execute("update {table} set NAME=NAME||'y' where ID=3");
+            context.SaveChanges();
+            Assert.Equal("xy", db.Scalar<string>("select NAME from T_ORA_USER where ID=3"));
             OraUser user = new OraUser { ID = 2 };
             LYDataEntity<OraUser> entity = new LYDataEntity<OraUser>(db, user);
             Assert.True(entity.Read());
