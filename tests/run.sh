@@ -18,4 +18,7 @@ mkdir -p "$HOME" "$MONO_REGISTRY_PATH"
 for service in tests/services/*.sh; do
     [ -e "$service" ] && . "$service"
 done
-dotnet test tests/OpenApi.Tests "$@"
+dotnet build tests/OpenApi.Tests
+# The tests' config takes the servers' addresses: each %VARIABLE% of app.config is filled in from the environment.
+perl -pe 's/%(\w+)%/$ENV{$1}/g' tests/OpenApi.Tests/app.config >tests/OpenApi.Tests/bin/Debug/net48/OpenApi.Tests.dll.config
+dotnet test tests/OpenApi.Tests --no-build "$@"

@@ -6,19 +6,10 @@ namespace OpenApi.Tests
 {
     /// <summary>
     /// The MariaDB server that tests/services/mariadb.sh starts, reached through the OPENAPI_MYSQL_*
-    /// variables it exports. They also fill the %VARIABLE% parts of the connection strings in app.config.
+    /// variables it exports, which tests/run.sh also fills into the connection strings of app.config.
     /// </summary>
     internal static class MariaDb
     {
-        static MariaDb()
-        {
-            // Mono leaves the loaded section writable.
-            foreach (ConnectionStringSettings setting in ConfigurationManager.ConnectionStrings)
-            {
-                setting.ConnectionString = Environment.ExpandEnvironmentVariables(setting.ConnectionString);
-            }
-        }
-
         public static string Get(string name)
         {
             return Environment.GetEnvironmentVariable("OPENAPI_MYSQL_" + name);
