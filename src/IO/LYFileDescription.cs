@@ -6,11 +6,6 @@ namespace OpenApi.IO
     public class LYFileDescription
     {
         /// <summary>
-        /// 文件类型说明
-        /// </summary>
-        public string TypeDescription { get; private set; }
-
-        /// <summary>
         /// 图标所在的文件
         /// </summary>
         public string IconFile { get; private set; }
@@ -27,7 +22,6 @@ namespace OpenApi.IO
         /// <param name="iconLocation">注册表中的图标位置，形如 "路径,索引"</param>
         public LYFileDescription(string typeDescription, string iconLocation)
         {
-            this.TypeDescription = typeDescription;
             iconLocation = iconLocation ?? string.Empty;
 
             int comma = iconLocation.LastIndexOf(',');
