@@ -136,7 +136,7 @@ namespace OpenApi.Data
         
         public override DateTime GetDate()
         {
-            string command = "select GetDate()";
+            string command = "select Now()";
             return Scalar<DateTime>(command);
         }
 

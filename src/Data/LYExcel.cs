@@ -187,9 +187,7 @@ namespace OpenApi.Data
         /// <returns>当前时间</returns>
         public override DateTime GetDate()
         {
-            // Runs through Scalar, so the outcome depends on whether the Excel source accepts
-            // GetDate().
-            string command = string.Format("select GetDate()");
+            string command = string.Format("select Now()");
             return Scalar<DateTime>(command);
         }
 

@@ -175,9 +175,7 @@ namespace OpenApi.Data
         /// <returns>适合该DB的格式数据</returns>
         public override string DateTimeToString(DateTime value)
         {
-            // The literal uses the current culture's ToString format, which MySQL may not read as
-            // a date.
-            return string.Format("'{0}'", value.ToString());
+            return string.Format("'{0}'", value.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>

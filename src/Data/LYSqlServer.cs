@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
 using System.Text.RegularExpressions;
@@ -117,6 +118,33 @@ namespace OpenApi.Data
         }
 
         /// <summary>
+        /// 获取当前数据库的数据表列表
+        /// </summary>
+        /// <returns>表名列表</returns>
+        public override List<string> GetTables()
+        {
+            // SqlClient's restrictions are catalog, owner, table and type: the catalog is the
+            // database, any when the connection string names none.
+            Open();
+            DataTable tables = Connection.GetSchema("Tables", new string[] { DBName == string.Empty ? null : DBName });
+            Close();
+            return tables.ToList<string>("TABLE_NAME");
+        }
+
+        /// <summary>
+        /// 获取数据表结构
+        /// </summary>
+        /// <param name="tableName">表名</param>
+        /// <returns>数据表结构数据集</returns>
+        public override DataTable GetTableColumns(string tableName)
+        {
+            Open();
+            DataTable columns = Connection.GetSchema("Columns", new string[] { DBName == string.Empty ? null : DBName, null, tableName });
+            Close();
+            return columns;
+        }
+
+        /// <summary>
         /// 数据库克隆方法,可以通过当前数据库的复制自动构造一个全新的数据库
         /// </summary>
         public override ILYDB Clone()
@@ -130,9 +158,8 @@ namespace OpenApi.Data
         /// </summary>
         public override string DateTimeToString(DateTime value)
         {
-            // Uses the current culture's default ToString format, so the result depends on the
-            // machine's locale.
-            return string.Format("'{0}'", value.ToString());
+            // ISO 8601 (the sortable format "s", culture-free), which SQL Server reads in any language.
+            return string.Format("'{0:s}'", value);
         }
 
         /// <summary>

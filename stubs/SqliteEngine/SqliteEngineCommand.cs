@@ -12,8 +12,9 @@ namespace SqliteEngine
     /// <summary>
     /// Runs a command on SQLite. SQLite already takes [name] quoting, @name parameters and sheet
     /// names such as [Sheet1$]; outside string literals the command text is rewritten for
-    /// @@IDENTITY, GetDate(), convert(varchar(n), x, 25), IDENTITY(1,1) and Counter(1,1) keys and
-    /// Access #date# literals, and an Access counter reset runs on SQLite's sequence table.
+    /// @@IDENTITY, GetDate() (Now() on Jet/ACE, which refuse GetDate()), convert(varchar(n), x, 25),
+    /// IDENTITY(1,1) and Counter(1,1) keys, Jet's Number type, truncate table and Access #date#
+    /// literals, and an Access counter reset runs on SQLite's sequence table.
     /// </summary>
     public sealed class SqliteEngineCommand : DbCommand
     {
@@ -24,9 +25,11 @@ namespace SqliteEngine
         private static readonly string[,] _Rewrites =
         {
             { @"@@identity\b", "last_insert_rowid()" },
-            { @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')" },
             { @"\bconvert\s*\(\s*varchar\s*\(\s*\d+\s*\)\s*,\s*([^,]+?)\s*,\s*25\s*\)", "strftime('%Y-%m-%d %H:%M:%f',$1)" },
             { @"\b(?:int\s+identity|counter)\s*\(\s*1\s*,\s*1\s*\)", "integer primary key autoincrement" },
+            // SQLite types a column of a type it doesn't know from its first row; Number is floating.
+            { @"(?<=^\s*create\s+table\b.*[^(,\s]\s+)number\b", "double" },
+            { @"^\s*truncate\s+table\b", "delete from" },
         };
 
         private readonly SqliteCommand _Command = new SqliteCommand();
@@ -129,7 +132,7 @@ namespace SqliteEngine
         /// <summary>
         /// Rewrites the parts of the command outside its string literals.
         /// </summary>
-        internal static string Translate(string text)
+        internal string Translate(string text)
         {
             string[] parts = _Literals.Split(text ?? string.Empty);
             for (int i = 0; i < parts.Length; i += 2)
@@ -138,6 +141,9 @@ namespace SqliteEngine
                 {
                     parts[i] = Regex.Replace(parts[i], _Rewrites[r, 0], _Rewrites[r, 1], RegexOptions.IgnoreCase);
                 }
+                // Jet and ACE have Now() and the others GetDate(); SQLite refuses the one the engine lacks.
+                parts[i] = Regex.Replace(parts[i], _Connection.Jet ? @"\bnow\s*\(\s*\)" : @"\bgetdate\s*\(\s*\)",
+                    "datetime('now','localtime')", RegexOptions.IgnoreCase);
                 // Access writes a date as #value#, in the format DateTime.ToString gives it.
                 parts[i] = _DateLiteral.Replace(parts[i], m => string.Format("'{0:yyyy-MM-dd HH:mm:ss}'",
                     DateTime.Parse(m.Groups[1].Value, CultureInfo.CurrentCulture)));

@@ -3,14 +3,15 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace SqliteEngine
 {
     /// <summary>
-    /// Opens the SQLite file that "Data Source" names; the other keys of the string (Provider, uid,
-    /// User ID, Password, Extended Properties) are kept for the callers, and the user is the owner
-    /// of every table.
+    /// Opens the SQLite file that "Data Source" names; a Jet or ACE Provider gives Jet's SQL, the
+    /// other keys of the string (uid, User ID, Password, Extended Properties) are kept for the
+    /// callers, and the user is the owner of every table.
     /// </summary>
     public sealed class SqliteEngineConnection : DbConnection
     {
@@ -20,6 +21,8 @@ namespace SqliteEngine
 
         internal SqliteConnection Inner { get { return _Connection; } }
 
+        internal bool Jet { get; private set; }
+
         public override string ConnectionString
         {
             get { return _ConnectionString; }
@@ -27,8 +30,10 @@ namespace SqliteEngine
             {
                 DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
                 builder.ConnectionString = value ?? string.Empty;
-                object dataSource, user;
+                object dataSource, user, provider;
                 builder.TryGetValue("Data Source", out dataSource);
+                builder.TryGetValue("Provider", out provider);
+                Jet = Regex.IsMatch((provider ?? string.Empty).ToString(), @"^Microsoft\.(Jet|ACE)\.OLEDB", RegexOptions.IgnoreCase);
                 if (!builder.TryGetValue("uid", out user))
                 {
                     builder.TryGetValue("User ID", out user);

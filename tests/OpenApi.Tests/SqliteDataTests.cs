@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using OpenApi.Data;
 using Xunit;
 
@@ -85,6 +87,8 @@ namespace OpenApi.Tests
             string ddl = _LogFirstCommand(db, () => Assert.True(db.CreateTable("PERSON", fields)));
             Assert.Contains("Score Decimal(6,2)", ddl);
             Assert.True(db.TableExists("PERSON"));
+            Assert.Equal(new List<string> { "PERSON" }, db.GetTables());
+            Assert.Equal(4, db.GetTableColumns("PERSON").Rows.Count);
 
             LYDataEntity<SqlPerson> entity = new LYDataEntity<SqlPerson>(db);
             DateTime born = new DateTime(2001, 2, 3, 4, 5, 6);
@@ -108,7 +112,19 @@ namespace OpenApi.Tests
             Assert.Equal("Q2", page.ReadPage<SqlPerson>(1, 1)[0].Name);
 
             Assert.Equal("2001-02-05 04:05:06.000", db.Scalar(string.Format("select {0} from PERSON where ID=2", db.DateTimeToString("Born"))));
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                db.Execute(string.Format("update PERSON set Born={0} where ID=3", db.DateTimeToString(born)));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(born, db.Scalar<DateTime>("select Born from PERSON where ID=3"));
             Assert.InRange(db.GetDate(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+            Assert.True(db.Truncate("PERSON"));
         }
 
         [Fact]
@@ -139,7 +155,7 @@ namespace OpenApi.Tests
         [Fact]
         public void AccessCreatesInsertsTruncatesAndPages()
         {
-            ILYDB db = _Open(LYProvider.Access, "User ID=admin;");
+            ILYDB db = _Open(LYProvider.Access, "Provider=Microsoft.Jet.OLEDB.4.0;User ID=admin;");
             List<LYDBFieldBase> fields = new List<LYDBFieldBase> {
                 new LYAccessField("ID", typeof(int)) { IsAutomatic = true },
                 new LYAccessField("Name", typeof(string), 20),
@@ -164,6 +180,7 @@ namespace OpenApi.Tests
 
             Assert.True(db.Truncate("GOODS"));
             Assert.Equal(1, entity.Insert(new AccessGoods { Name = "d", Sold = sold }));
+            Assert.InRange(db.GetDate(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
 
         [Theory]
@@ -172,7 +189,7 @@ namespace OpenApi.Tests
         public void ExcelSheetsTakeRowsWithoutParametersAndImportThem(string className)
         {
             LYProvider excel = className.EndsWith("2007") ? LYProvider.Excel2007 : LYProvider.Excel;
-            ILYDB db = _Open(excel, "Extended Properties=\"Excel 8.0;HDR=Yes\";");
+            ILYDB db = _Open(excel, "Provider=Microsoft.ACE.OLEDB.12.0;Extended Properties=\"Excel 8.0;HDR=Yes\";");
             Assert.Equal(className, db.GetType().FullName);
             Assert.Equal(className, db.Clone().GetType().FullName);
             Assert.False(db.SupportParameter);
@@ -197,6 +214,8 @@ namespace OpenApi.Tests
             List<ExcelStaff> staff = entity.Collection(sheet);
             Assert.Equal(2, staff.Count);
             Assert.Equal(55.5f, staff[0].Weight);
+            Assert.Equal(55.5, db.Read("select Weight from [Staff$] order by Age desc").Rows[1][0]);
+            Assert.InRange(db.GetDate(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
     }
 }
