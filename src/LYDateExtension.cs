@@ -51,8 +51,8 @@ namespace OpenApi
             // Shifts the day of year so that week boundaries fall on the chosen first weekday. For
             // example, if 1 January is a Wednesday (3) and the week starts on Monday, the offset
             // is 1. Day 1 then gives floor(2/7)+1 = 1, and day 6 (the Monday) gives floor(7/7)+1 =
-            // 2.
-            var days = (int)d.DayOfWeek - 2 + (firstDayIsMonday ? 0 : 1);
+            // 2. A Sunday (0) counts as day 7 of a Monday-first week, giving 5.
+            var days = ((int)d.DayOfWeek + (firstDayIsMonday ? 6 : 0)) % 7 - 1;
             return (int)Math.Floor((date.DayOfYear + days) / 7.0) + 1;
         }
 
@@ -91,9 +91,10 @@ namespace OpenApi
             var week = date.DayOfWeek;
             var weekOfYear = date.GetWeekOfYear();
 
-            // A statistical week runs from Thursday, so Sunday to Wednesday count toward the
-            // previous week number. In the first days of January this can return 0.
-            if (week < DayOfWeek.Thursday)
+            // A statistical week runs from Thursday, so Monday to Wednesday count toward the
+            // previous week number; a Sunday is already in its Thursday's week. In the first days
+            // of January this can return 0.
+            if (week > DayOfWeek.Sunday && week < DayOfWeek.Thursday)
             {
                 return weekOfYear - 1;
             }
@@ -108,9 +109,8 @@ namespace OpenApi
         /// <returns></returns>
         public static DateTime GetWeek(this DateTime date)
         {
-            // Treats Monday as the first day, but Sunday (0) gives +1, so a Sunday maps to the
-            // following Monday and not the one before it.
-            return date.AddDays(-(int)date.DayOfWeek + 1);
+            // Treats Monday as the first day, so a Sunday (0) goes back 6 days to the Monday before it.
+            return date.AddDays(-(((int)date.DayOfWeek + 6) % 7));
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace OpenApi
             DateTime dt = new DateTime(year, 1, 1);
             // Uses the same offset as GetWeekOfYear, so this method is meant to reverse it. The
             // result is the day before the start of the week, which callers adjust for.
-            var days = (int)dt.DayOfWeek - 2 + (firstDayIsMonday ? 0 : 1);
+            var days = ((int)dt.DayOfWeek + (firstDayIsMonday ? 6 : 0)) % 7 - 1;
             days = (week - 1) * 7 - days - 1;
             return dt.AddDays(days);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
@@ -75,9 +76,9 @@ namespace OpenApi
         private static string _CreateBaseData(object data, string parameterName, int index)
         {
             if (index >= 0)
-                return string.Format("{0}[]={1}", parameterName, data.ToString());
+                return string.Format("{0}[]={1}", parameterName, WebUtility.UrlEncode(data.ToString()));
             else
-                return string.Format("{0}={1}", parameterName, data.ToString());
+                return string.Format("{0}={1}", parameterName, WebUtility.UrlEncode(data.ToString()));
         }
 
         /// <summary>
@@ -93,7 +94,7 @@ namespace OpenApi
                 object value = property.GetValue(data, null);
                 if (value != null)
                 {
-                    string strValue = value.ToString();
+                    string strValue = WebUtility.UrlEncode(value.ToString());
                     // With index 2 and name "rows", property Id=7 becomes "rows[2][Id]=7"; without
                     // an index only "Id=7" is emitted and the name is dropped.
                     if (index >= 0)
@@ -102,7 +103,6 @@ namespace OpenApi
                         content.Add(string.Format("{0}={1}", property.Name, strValue));
                 }
             }
-            // Values are written as ToString() output without URL encoding.
             return content.Join("&");
         }
 
@@ -118,7 +118,7 @@ namespace OpenApi
             List<string> content = new List<string>();
             attributes.ForEach((field) => {
                 string propertyName = field.Property.Name;
-                string strValue = field.GetStringValue(data);
+                string strValue = WebUtility.UrlEncode(field.GetStringValue(data));
                 if (index >= 0)
                     content.Add(string.Format("{0}[{1}][{2}]={3}", parameterName, index, propertyName, strValue));
                 else
@@ -342,9 +342,9 @@ namespace OpenApi
             {
                 string propertyName = field.Property.Name;
                 string value = field.GetStringValue(instance);
-                // Quotes are removed because the value is placed inside a double-quoted XML
+                // The JSON quotes are removed and the rest escaped for the double-quoted XML
                 // attribute.
-                value = value.Replace("\"", "");
+                value = System.Security.SecurityElement.Escape(value.Replace("\"", ""));
                 xml.Add(string.Format("<data name=\"{0}\" value=\"{1}\" />", propertyName, value));
             });            
             return string.Format("<message>{0}</message>", xml.Join());

@@ -93,12 +93,11 @@ namespace OpenApi
         private static string _GetStringValue(object objectValue)
         {
             string value = objectValue.ToString();
-            if (value.StartsWith("\""))
+            if (System.Text.RegularExpressions.Regex.IsMatch(value, @"^""(?:[^""\\\x00-\x1f]|\\.)*""$"))
             {
-                // A leading quote is assumed to pair with a trailing one; both are stripped so the
-                // value is not double-quoted. A single "\"" has length 1 and Substring(1, -1)
-                // throws.
-                value = value.Substring(1, value.Length - 2);
+                // A value that already is a quoted JSON string, as LYDataFieldAttribute.GetValue
+                // gives, is kept as it is, so it is not quoted or escaped twice.
+                return value;
             }
             value = string.Format("\"{0}\"", value.WebEscape());
             return value;

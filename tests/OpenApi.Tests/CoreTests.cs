@@ -83,11 +83,14 @@ namespace OpenApi.Tests
             Assert.Equal(new DateTime(2024, 2, 29), day.GetLastDate());
             Assert.Equal(1, new DateTime(2026, 1, 4).GetWeekOfYear());
             Assert.Equal(2, new DateTime(2026, 1, 5).GetWeekOfYear());
+            Assert.Equal(12, new DateTime(2023, 3, 15).GetWeekOfYear());
             DateTime stop = DateTime.MinValue;
             Assert.Equal(new DateTime(2023, 2, 1, 10, 30, 0), day.GetYoY("month", ref stop));
             Assert.Equal(new DateTime(2023, 2, 28, 10, 30, 0), stop);
             Assert.Equal(new DateTime(2024, 1, 1), day.GetMoM("month", ref stop).Date);
             Assert.Equal(new DateTime(2024, 1, 31), stop.Date);
+            Assert.Equal(new DateTime(2025, 6, 30), new DateTime(2025, 7, 13).GetMoM("week", ref stop));
+            Assert.Equal(new DateTime(2023, 3, 6), new DateTime(2024, 3, 13).GetYoY("week", ref stop));
         }
 
         [Fact]
@@ -99,6 +102,7 @@ namespace OpenApi.Tests
             DateTime stop = DateTime.MinValue;
             Assert.Equal(new DateTime(2026, 2, 5), new DateTime(2026, 2, 15).GetMoM("statweek", ref stop));
             Assert.Equal(new DateTime(2026, 2, 11), stop);
+            Assert.Equal(27, new DateTime(2025, 7, 6).GetStatWeekOfYear());
         }
 
         [Fact]
@@ -137,6 +141,7 @@ namespace OpenApi.Tests
                 Assert.True(process.WaitForExit(60000));
                 Assert.Contains("Assembly: Example 1.0.0.0", output);
             }
+            Assert.Equal(new Version(1, 0, 0), LYAssembly.GetAssemblyVersion(typeof(LYAssembly).Assembly.Location));
         }
 
         [Fact]

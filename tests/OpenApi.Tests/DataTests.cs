@@ -253,6 +253,10 @@ namespace OpenApi.Tests
             Assert.Contains("\"Name\":\"Li\"", staff.JsonSerializer());
             Assert.Contains("Li", staff.XmlSerializer());
             Assert.Equal("Name=Li&Salary=12.5&Level=3", staff.ToString());
+            staff.Entity.Name = "Ann \"A\" Lee";
+            Assert.Contains("\"Name\":\"Ann \\\"A\\\" Lee\"", staff.JsonSerializer());
+            staff.Entity.Name = "Bo & Co";
+            Assert.Contains("value=\"Bo &amp; Co\"", staff.XmlSerializer());
             string json = staff.AttributeField.DisplayFields[0].CreateJson();
             Assert.Contains("\"caption\":\"姓名\"", json);
             Assert.Contains("\"dataType\":\"String\"", json);

@@ -22,8 +22,10 @@ namespace OpenApi.Tests
         [Fact]
         public void CreatesAndSendsOnBothRoutes()
         {
-            LYSms sms = new LYSms("SN-1", "tests") { Phone = "13800000000", Content = "created" };
-            Assert.Contains("\"State\": \"created\"", Kept(sms.CreateMessage()));
+            LYSms sms = new LYSms("SN-1", "tests") { Phone = "13800000000", Content = "shoes & bags 1+1" };
+            string created = Kept(sms.CreateMessage());
+            Assert.Contains("\"State\": \"created\"", created);
+            Assert.Contains("\"Content\": \"shoes & bags 1+1\"", created);
 
             string sent = Kept(sms.Send10001("13800000001", "now", "OpenApi"));
             Assert.Contains("\"State\": \"sent\"", sent);
