@@ -197,6 +197,7 @@ namespace OpenApi.API
         public LYPIDL(CSIDL csidl)
         {
             this.PIDL = GetSpecialFolderPIDL(csidl);        
+            this.Path = GetPathFromIDList(this.PIDL);
         }
 
         /// <summary>
@@ -206,6 +207,7 @@ namespace OpenApi.API
         public LYPIDL(LYPIDL pidl)
         {
             this.PIDL = _Clone(pidl.PIDL);        
+            this.Path = GetPathFromIDList(this.PIDL);
         }
 
         /// <summary>
@@ -307,9 +309,7 @@ namespace OpenApi.API
         /// <returns>是桌面对象时返回 true</returns>
         public static bool IsDesktop(IntPtr pidl)
         {
-            // Compares against the cached field directly, which stays zero until Desktop has been
-            // read once.
-            return WindowsAPI.ILIsEqual(pidl, LYPIDL._Desktop);
+            return WindowsAPI.ILIsEqual(pidl, LYPIDL.Desktop);
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace OpenApi.IO
                 string extentionInfo = extentionPath.GetValue(null) as string;
                 // The extension key's default value names the file-type key under ClassesRoot,
                 // which holds the description and a DefaultIcon subkey.
-                RegistryKey extentionInfoPath = Registry.ClassesRoot.OpenSubKey(extentionInfo);
+                RegistryKey extentionInfoPath = extentionInfo == null ? null : Registry.ClassesRoot.OpenSubKey(extentionInfo);
                 if (extentionInfoPath != null)
                 {
                     fileInfo = extentionInfoPath.GetValue(null) as string;

@@ -311,7 +311,7 @@ namespace OpenApi.IO
             foreach (LYShellItem item in allItems)
             {
                 // A null or empty pattern matches every file.
-                if (string.IsNullOrEmpty(pattern) || item.Name.Match(pattern) != string.Empty) { matchItems.Add(item); }
+                if (string.IsNullOrEmpty(pattern) || item.Name.Match("^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("\\*", ".*").Replace("\\?", ".") + "$") != string.Empty) { matchItems.Add(item); }
             }
 
             return matchItems;

@@ -562,7 +562,8 @@ namespace OpenApi.Imaging
         /// Draws through GdipDrawDriverString with explicit per-glyph positions. positions must
         /// hold at least text.Length points. Rotation is passed as a native matrix about the start
         /// point instead of being set on the Graphics, so the Graphics transform is left untouched.
-        /// The flags value chosen depends only on whether the rendering hint is an anti-alias mode.
+        /// The flags always hold CmapLookup (1); LimitSubpixel (8) is added unless the rendering
+        /// hint is an anti-alias mode.
         /// </summary>
         internal void DrawWord(string text, PointF point, PointF[] positions, RectangleF rect, LYStyle style)
         {
@@ -573,7 +574,7 @@ namespace OpenApi.Imaging
             }
             this.Graphics.TextRenderingHint = style.TextRendering;
             int flags = style.TextRendering == TextRenderingHint.AntiAlias
-                || style.TextRendering == TextRenderingHint.AntiAliasGridFit ? 1 : 8;
+                || style.TextRendering == TextRenderingHint.AntiAliasGridFit ? 1 : 9;
             if (style.FontBlend.Mode == LYBlendMode.Linear)
             {
                 this._DrawWordByLinear(text, rect, handle, positions, style, flags);

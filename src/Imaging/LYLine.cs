@@ -73,7 +73,7 @@ namespace OpenApi.Imaging
                 }
                 
                 //对垂直线进行处理,笛卡尔坐标与屏幕坐标z相反
-                if (Math.Round(Y2) < Math.Round(Y1))
+                if (Math.Round(Y2) < Math.Round(Y1) && Math.Round(X1) <= Math.Round(X2))
                 {
                     lineK = (float)(Math.PI + lineK);
                 }
@@ -161,10 +161,9 @@ namespace OpenApi.Imaging
             if (place == 0) return 0;
             LYLine line1, line2;
 
-            // Picks which segment comes first, based on the line direction and the side of the
-            // line on which p lies.
-            if ((Math.Round(X1) < Math.Round(X2) && place > 0) || (Math.Round(X1) > Math.Round(X2) && place < 0)
-                 || (Math.Round(Y1) > Math.Round(Y2) && place > 0) || (Math.Round(Y1) < Math.Round(Y2) && place < 0))
+            // Picks which segment comes first, so that line1 turns into line2 anticlockwise on screen
+            // (towards smaller angles), the turn that the centre and start angle below assume.
+            if ((X2 - X1) * (p.Y - Y2) < (Y2 - Y1) * (p.X - X2))
             {
                 line1 = this;
                 line2 = new LYLine(P2, p);
@@ -210,8 +209,7 @@ namespace OpenApi.Imaging
 
             int result = 0;
 
-            if ((Math.Round(X1) < Math.Round(X2) && place > 0) || (Math.Round(X1) > Math.Round(X2) && place < 0)
-                 ||( Math.Round(Y1) > Math.Round(Y2) && place > 0) || (Math.Round(Y1) < Math.Round(Y2) && place < 0) )
+            if ((X2 - X1) * (p.Y - Y2) < (Y2 - Y1) * (p.X - X2))
             {
                 resultLine1 = htl;
                 resultLine2 = mtl;

@@ -146,12 +146,12 @@ namespace OpenApi.Net
                         LYFtpFileInfo fileInfo = new LYFtpFileInfo( path );
                         string line = reader.ReadLine();
 
-                        if (line.Match("[-dl][-rwx]{9}") != string.Empty ||
+                        if (line.Match("[-dl][-rwxsStT]{9}") != string.Empty ||
                             line.Match("\\d{2}-\\d{2}-\\d{2}") != string.Empty)
                         {
                             if (this.FileSystem == LYFileSystem.Unknown)
                             {
-                                this.FileSystem = line.Match("[-dl][-rwx]{9}") != string.Empty ? LYFileSystem.Unix : LYFileSystem.Windows;
+                                this.FileSystem = line.Match("[-dl][-rwxsStT]{9}") != string.Empty ? LYFileSystem.Unix : LYFileSystem.Windows;
                             }
 
                             switch (this.FileSystem)

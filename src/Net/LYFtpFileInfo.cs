@@ -100,7 +100,7 @@ namespace OpenApi.Net
             // drwxr-xr-x    2 unknown  unknown          4096 Apr 21 15:34 libgcc
             // -rw-r--r--    1 unknown  unknown       1168131 Jan 16  2007 SCMPro.rar
 
-            Regex r = new Regex( "([-dl][-rwx]{9}) +([0-9]+) +([\\S]+) +([\\S]+) +([0-9]+) +(.+)" );
+            Regex r = new Regex( "([-dl][-rwxsStT]{9}) +([0-9]+) +([\\S]+) +([\\S]+) +([0-9]+) +(.+)" );
             Match m = r.Match(file);
 
             if (m.Value != string.Empty)

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using OpenApi.IO;
@@ -25,6 +26,8 @@ namespace OpenApi.Tests
             LYFtp ftp = Connect("list/deep");
             string folder = Path.Combine(Root, "list", "deep");
             Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            // Group-shared and sticky, listed as drwxr-sr-t.
+            Process.Start("chmod", "g+s,+t " + Path.Combine(folder, "sub")).WaitForExit();
             File.WriteAllText(Path.Combine(folder, "new.txt"), "12345");
             File.WriteAllText(Path.Combine(folder, "old.log"), "1");
             // Listed with a year instead of a time: "Jan 16  2007".

@@ -43,6 +43,9 @@ namespace OpenApi.Tests
             Assert.True(LYRegistry.ReadExtensionInfo(".oatest", ref fileInfo, ref iconInfo));
             Assert.Equal("Test file", fileInfo);
             Assert.Equal("test.dll,1", iconInfo);
+            // An extension key with no default value succeeds and leaves the ref arguments as they are.
+            LYRegistry.CreateFullPath("ClassesRoot/.oanone");
+            Assert.True(LYRegistry.ReadExtensionInfo(".oanone", ref fileInfo, ref iconInfo));
         }
 
         // One 32-bit image of an .ico file: its header (size, width, twice the height for the

@@ -234,6 +234,10 @@ namespace OpenApi.Tests
             Assert.True(LYPath.CreateRectanglePath(new RectangleF(0, 0, 40, 40)).IsVisible(1, 1));
             GraphicsPath triangle = LYPath.CreateTrianglePath(new PointF(50, 50), 20);
             Assert.True(triangle.IsVisible(50, 50) && !triangle.IsVisible(35, 35));
+            // Rounded corners stay inside a diamond, and inside the triangle (50,30), (67,60), (33,60).
+            PointF[] diamond = { new PointF(50, 10), new PointF(90, 50), new PointF(50, 90), new PointF(10, 50), new PointF(50, 10) };
+            Assert.True(new RectangleF(10, 10, 80, 80).Contains(LYPath.CreatePath(diamond, 10).ToRectangle()));
+            Assert.True(new RectangleF(33, 30, 34, 30).Contains(LYPath.CreateTrianglePath(new PointF(50, 50), 20, 0, 5).ToRectangle()));
 
             LYLine line = new LYLine(new PointF(0, 0), new PointF(30, 40));
             Assert.Equal(50, line.Length);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using OpenApi.API;
@@ -98,18 +99,21 @@ namespace OpenApi.Tests
             string folder = NewFolder(), sub = Directory.CreateDirectory(Path.Combine(folder, "sub")).FullName;
             string desktop = Directory.CreateDirectory(Path.Combine(Home, "Desktop")).FullName;
 
+            // As on first use, before anything has read LYPIDL.Desktop.
+            typeof(LYPIDL).GetField("_Desktop", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, IntPtr.Zero);
+            Assert.True(LYPIDL.IsDesktop(LYPIDL.GetSpecialFolderPIDL(CSIDL.CSIDL_DESKTOP)));
             Assert.True(LYPIDL.IsDesktop(LYPIDL.Desktop));
             LYPIDL pidl = new LYPIDL(sub);
             Assert.False(LYPIDL.IsDesktop(pidl.PIDL));
             Assert.Equal(sub, LYPIDL.GetPathFromIDList(pidl.PIDL));
-            Assert.Equal(desktop, LYPIDL.GetPathFromIDList(new LYPIDL(CSIDL.CSIDL_DESKTOPDIRECTORY).PIDL));
+            Assert.Equal(desktop, new LYPIDL(CSIDL.CSIDL_DESKTOPDIRECTORY).Path);
 
             IntPtr parent = LYPIDL.GetParentPIDL(pidl.PIDL);
             Assert.Equal(folder, LYPIDL.GetPathFromIDList(parent));
             LYPIDL clone = new LYPIDL(pidl.PIDL, true);
             Assert.NotEqual(pidl.PIDL, clone.PIDL);
             Assert.Equal(sub, clone.Path);
-            Assert.Equal(sub, LYPIDL.GetPathFromIDList(new LYPIDL(clone).PIDL));
+            Assert.Equal(sub, new LYPIDL(clone).Path);
             Assert.Equal(sub, LYPIDL.GetPathFromIDList(pidl.Combine(parent, WindowsAPI.ILFindLastID(pidl.PIDL))));
         }
 
@@ -140,6 +144,7 @@ namespace OpenApi.Tests
             Assert.False(files[0].IsFolder);
             Assert.Equal(Path.Combine(folder, "f1.txt"), files[0].Path);
             Assert.Equal(new[] { "f1.txt" }, item.GetFiles("f?.txt", false).Select(f => f.Name));
+            Assert.Equal(new[] { "f1.txt" }, item.GetFiles("*.t?t", false).Select(f => f.Name));
         }
     }
 }
