@@ -668,7 +668,7 @@ namespace OpenApi.Data
     /// <param name="tableName">数据表名称</param>
     /// <param name="fields">数据表字段列表</param>
     /// <returns>返回true表示成功</returns>
-    public bool CreateTable(string tableName, List<LYDBFieldBase> fields)
+    public virtual bool CreateTable(string tableName, List<LYDBFieldBase> fields)
     {
       int result = -1;
       if (!TableExists(tableName))

@@ -262,7 +262,7 @@ namespace OpenApi.Data
         /// <summary>
         /// One Comment on Column statement for each field with a comment, each run on its own.
         /// </summary>
-        List<string> _CreateCommentDDL()
+        internal List<string> _CreateCommentDDL()
         {
             List<string> cs = new List<string>();
 

@@ -109,6 +109,22 @@ namespace OpenApi.Data
         }
 
         /// <summary>
+        /// 创建数据表，字段注释在建表后逐条执行，同LYOracleTable.Create
+        /// </summary>
+        /// <param name="tableName">数据表名称</param>
+        /// <param name="fields">数据表字段列表</param>
+        /// <returns>返回true表示成功</returns>
+        public override bool CreateTable(string tableName, List<LYDBFieldBase> fields)
+        {
+            bool result = base.CreateTable(tableName, fields);
+            if (result)
+            {
+                new LYOracleTable(tableName) { Fields = fields.ConvertAll(field => field as LYOracleField) }._CreateCommentDDL().ForEach(c => Execute(c));
+            }
+            return result;
+        }
+
+        /// <summary>
         /// 转换时间格式命令
         /// </summary>
         /// <param name="command">SQL语句</param>
@@ -311,8 +327,10 @@ namespace OpenApi.Data
             if (_Notice != null)
             {
                 // Needs the connection that registered the notification; nothing is removed if the
-                // fields were cleared.
+                // fields were cleared. Clearing them lets a new notification be registered.
                 _Notice.RemoveRegistration(_Connection);
+                _Notice = null;
+                _Connection = null;
             }
         }
 

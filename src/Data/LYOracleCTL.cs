@@ -192,14 +192,16 @@ namespace OpenApi.Data
              */
             #endregion
 
-            if (Direct)
+            // OPTIONS carries DIRECT=TRUE for a direct load and SKIP=n when rows are skipped.
+            string options = (Direct ? ",DIRECT=TRUE" : string.Empty) + (Skip != 0 ? ",SKIP=" + Skip : string.Empty);
+            if (options.Length > 0)
+            {
+                text.Add(string.Format("OPTIONS({0})", options.Substring(1)));
+            }
+            if (Direct && Unrecoverable)
             {
                 // UNRECOVERABLE is written only for a direct load.
-                text.Add("OPTIONS(DIRECT=TRUE)");
-                if (Unrecoverable)
-                {
-                    text.Add("UNRECOVERABLE");
-                }
+                text.Add("UNRECOVERABLE");
             }
             text.Add("LOAD DATA");
             foreach (var file in DataFiles)
@@ -286,9 +288,9 @@ namespace OpenApi.Data
                 string[] cellValues = new string[table.Columns.Count];
                 for (int i = 0; i < cellValues.Length; i++)
                 {
-                    // Cells are written with ToString(), so dates use the culture format and
-                    // DBNull is written as an empty string.
-                    cellValues[i] = row[i].ToString();
+                    // Dates are written in the control file's mask, culture-free; DBNull is
+                    // written as an empty string.
+                    cellValues[i] = row[i] is DateTime date ? date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : row[i].ToString();
                 }
                 AppendCTLData(cellValues);
             }
@@ -319,8 +321,9 @@ namespace OpenApi.Data
                 List<string> data = new List<string>();
                 foreach (var field in fields)
                 {
-                    // A null property value throws here.
-                    data.Add(field.GetValue(entity).ToString());
+                    // A null property value throws here; dates are written in the control file's mask.
+                    object value = field.GetValue(entity);
+                    data.Add(value is DateTime date ? date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : value.ToString());
                 }
                 AppendCTLData(data.ToArray());
             });
@@ -388,8 +391,8 @@ namespace OpenApi.Data
 
             string fieldTerminatedChar = _GetFieldTerminatedChar().ToString();
             string enclosedChar = EnclosedChar == char.MinValue ? string.Empty : EnclosedChar.ToString();
-            // The enclosure character is not escaped inside values.
-            _CTLWriter.WriteLine(data.Join(fieldTerminatedChar, enclosedChar));
+            // The enclosure character is doubled inside values, as SQL*Loader reads it.
+            _CTLWriter.WriteLine(Array.ConvertAll(data, value => enclosedChar.Length == 0 ? value : value.Replace(enclosedChar, enclosedChar + enclosedChar)).Join(fieldTerminatedChar, enclosedChar));
         }
         #endregion
 

@@ -114,23 +114,40 @@ create or replace view user_sequences as select upper(table_name) SEQUENCE_NAME
         }
 
         /// <summary>
-        /// 只有Tables（OWNER、TABLE_NAME），限制值0为OWNER
+        /// 服务器目录中的集合，限制值:r0为OWNER、:r1为TABLE_NAME；Users为服务器让本用户看到的用户
+        /// </summary>
+        static readonly Dictionary<string, string> _Collections = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "Tables", "select OWNER, TABLE_NAME from All_Tables where :r0 is null or OWNER = :r0" },
+            { "Columns", "select upper(substring_index(user(), '@', 1)) OWNER, upper(table_name) TABLE_NAME, column_name COLUMN_NAME, ordinal_position ID,"
+                + " upper(data_type) DATATYPE, character_maximum_length LENGTH, numeric_precision \"PRECISION\", numeric_scale SCALE,"
+                + " decode(is_nullable, 'YES', 'Y', 'N') NULLABLE from information_schema.columns where table_schema = database()"
+                + " and (:r0 is null or :r0 = upper(substring_index(user(), '@', 1))) and (:r1 is null or upper(table_name) = :r1)"
+                + " order by table_name, ordinal_position" },
+            { "Users", "select distinct upper(substring_index(substr(grantee, 2), '''', 1)) NAME from information_schema.user_privileges order by 1" },
+        };
+
+        /// <summary>
+        /// Tables（OWNER、TABLE_NAME）、Columns（OWNER、TABLE_NAME、COLUMN_NAME、ID、DATATYPE、LENGTH、PRECISION、SCALE、NULLABLE）
+        /// 与Users（NAME），读自服务器的目录
         /// </summary>
         public override DataTable GetSchema(string collectionName, string[] restrictionValues)
         {
-            if (!string.Equals(collectionName, "Tables", StringComparison.OrdinalIgnoreCase))
+            if (!_Collections.ContainsKey(collectionName))
             {
                 throw new NotSupportedException(collectionName);
             }
-            string owner = restrictionValues != null && restrictionValues.Length > 0 ? restrictionValues[0] : null;
             using (DbCommand command = CreateCommand())
             using (DbDataAdapter adapter = new OracleDataAdapter())
             {
-                command.CommandText = "select OWNER, TABLE_NAME from All_Tables where :owner is null or OWNER = :owner";
-                DbParameter parameter = command.CreateParameter();
-                parameter.ParameterName = "owner";
-                parameter.Value = (object)owner ?? DBNull.Value;
-                command.Parameters.Add(parameter);
+                command.CommandText = _Collections[collectionName];
+                for (int i = 0; i < 2; i++)
+                {
+                    DbParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = "r" + i;
+                    parameter.Value = restrictionValues != null && restrictionValues.Length > i && restrictionValues[i] != null ? restrictionValues[i] : (object)DBNull.Value;
+                    command.Parameters.Add(parameter);
+                }
                 adapter.SelectCommand = command;
                 DataTable table = new DataTable(collectionName);
                 adapter.Fill(table);

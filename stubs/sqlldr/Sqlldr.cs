@@ -1,4 +1,4 @@
-// Stands in for Oracle's SQL*Loader (sqlldr): reads the control file (INFILE, the load method, INTO TABLE,
+// Stands in for Oracle's SQL*Loader (sqlldr): reads the control file (OPTIONS SKIP, INFILE, the load method, INTO TABLE,
 // FIELDS TERMINATED BY, OPTIONALLY ENCLOSED BY, TRAILING NULLCOLS, the column list, BEGINDATA rows),
 // inserts each row through the stand-in for ODP.NET into the MariaDB table, writes the log file and
 // writes the rejected rows to the bad file.
@@ -48,6 +48,8 @@ namespace Oracle.Sqlldr
                 lines.AddRange(Regex.Split(rows, @"\r?\n"));
             }
             lines.RemoveAll(line => line.Trim().Length == 0);
+            Match skip = Regex.Match(head, @"OPTIONS\s*\([^)]*\bSKIP\s*=\s*(\d+)", RegexOptions.IgnoreCase);
+            lines.RemoveRange(0, Math.Min(lines.Count, skip.Success ? int.Parse(skip.Groups[1].Value) : 0));
 
             string table = Regex.Match(head, @"INTO\s+TABLE\s+(\S+)", RegexOptions.IgnoreCase).Groups[1].Value;
             string method = Regex.Match(head, @"^\s*(INSERT|APPEND|REPLACE|TRUNCATE)\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase).Groups[1].Value.ToUpper();

@@ -33,6 +33,9 @@ namespace OpenApi.Tests
 
         [LYDataField]
         public string Name { get; set; }
+
+        [LYDataField]
+        public DateTime Born { get; set; }
     }
 
     /// <summary>
@@ -77,6 +80,8 @@ namespace OpenApi.Tests
             Assert.True(users.CreateTable() && users.CreateSequence());
             Assert.True(db.TableExists("t_ora_user"));
             Assert.Contains("T_ORA_USER", db.GetTables());
+            Assert.Equal(new List<string> { "ID", "NAME", "BORN" }, db.GetTableColumns("t_ora_user").ToList<string>("COLUMN_NAME"));
+            Assert.Contains(_Env("USER").ToUpper(), db.GetAllUser());
 
             DateTime born = new DateTime(2001, 2, 3, 4, 5, 6);
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
@@ -115,7 +120,8 @@ namespace OpenApi.Tests
             Assert.True((db.GetDate() - DateTime.Now).Duration() < TimeSpan.FromMinutes(5));
 
             Assert.True(db.CreateTable("T_ORA_PLAIN", new List<LYDBFieldBase> { new LYOracleField("ID", typeof(long), 12, 2, false),
-                new LYOracleField("NOTE", typeof(string), 5000), new LYOracleField("PIC", typeof(byte[])), new LYOracleField("OK", typeof(bool)) }));
+                new LYOracleField("NOTE", typeof(string), 5000) { Comment = "free text" }, new LYOracleField("PIC", typeof(byte[])), new LYOracleField("OK", typeof(bool)) }));
+            Assert.Equal("free text", db.Scalar("select column_comment from information_schema.columns where table_schema = database() and table_name = 't_ora_plain' and column_name = 'NOTE'"));
             db.Rename("T_ORA_PLAIN", "T_ORA_RENAMED");
             Assert.True(db.TableExists("T_ORA_RENAMED") && !db.TableExists("T_ORA_PLAIN"));
             Assert.True(users.Truncate());
@@ -164,6 +170,7 @@ namespace OpenApi.Tests
             LYOracleTable table = new LYOracleTable("T_ORA_LOAD");
             table.Fields.Add(new LYOracleField("ID", typeof(int), 10));
             table.Fields.Add(new LYOracleField("NAME", typeof(string), 5));
+            table.Fields.Add(new LYOracleField("BORN", typeof(DateTime)));
             table.Create(db);
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             string userid = string.Format("{0}/{1}@OPENAPI", _Env("USER"), _Env("PASSWORD"));
@@ -171,32 +178,45 @@ namespace OpenApi.Tests
             DataTable data = new DataTable();
             data.Columns.Add("ID", typeof(int));
             data.Columns.Add("NAME", typeof(string));
-            data.Rows.Add(1, "a,b");
+            data.Columns.Add("BORN", typeof(DateTime));
+            DateTime born = new DateTime(2020, 5, 6, 7, 8, 9);
+            data.Rows.Add(1, "a,b", born);
             data.Rows.Add(2, DBNull.Value);
             LYOracleCTL ctl = new LYOracleCTL(Path.Combine(dir, "table.ctl"), table.Name);
-            ctl.CreateCTL(data);
-            ctl.Execute(userid);
-            Assert.False(File.Exists(ctl.FileName));
-            for (int id = 3; id <= 4; id++)
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
             {
-                ctl = new LYOracleCTL(Path.Combine(dir, "entity.ctl"), string.Empty);
-                ctl.CreateCTL(new List<OraLoad> { new OraLoad { ID = id, Name = "e" + id } });
+                ctl.CreateCTL(data);
                 ctl.Execute(userid);
+                Assert.False(File.Exists(ctl.FileName));
+                for (int id = 3; id <= 4; id++)
+                {
+                    ctl = new LYOracleCTL(Path.Combine(dir, "entity.ctl"), string.Empty);
+                    ctl.CreateCTL(new List<OraLoad> { new OraLoad { ID = id, Name = "e" + id, Born = born } });
+                    ctl.Execute(userid);
+                }
             }
-            ctl = new LYOracleCTL(Path.Combine(dir, "file.ctl"), table.Name) { Direct = false, FieldTerminated = LYOracleCTLFieldTerminatedChar.Tab };
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(3, db.Scalar<int>("select count(*) from T_ORA_LOAD where BORN = " + db.DateTimeToString(born)));
+            ctl = new LYOracleCTL(Path.Combine(dir, "file.ctl"), table.Name) { Direct = false, Skip = 1, FieldTerminated = LYOracleCTLFieldTerminatedChar.Tab };
             ctl.Fields = table.Fields;
             ctl.CreateCTL();
-            File.WriteAllText(Path.Combine(dir, "file.dat"), "5\tf\n");
+            File.WriteAllText(Path.Combine(dir, "file.dat"), "0\tz\n5\tf\n");
             LYOracleCTL.Sqlldr(userid, ctl.FileName, Path.Combine(dir, "file.dat"));
             Assert.Equal("1:a,b 2: 3:e3 4:e4 5:f", db.Read("select ID || ':' || NAME as ROW_TEXT from T_ORA_LOAD order by ID").ToList<string>("ROW_TEXT").Join(" "));
 
             ctl = table.CreateCTL(Path.Combine(dir, "rows.ctl"));
-            ctl.AppendCTLData("6", "g");
+            ctl.AppendCTLData("6", "g\"h");
             ctl.AppendCTLData("7,\"too long\"");
             ctl.EndCreate();
             Assert.Throws<LYDBException>(() => ctl.Execute(userid, dir, 10));
             Assert.Equal("7,\"too long\"", File.ReadAllText(Path.Combine(dir, "rows.ctl.bad")).Trim());
             Assert.Equal(6, db.Scalar<int>("select count(*) from T_ORA_LOAD"));
+            Assert.Equal("g\"h", db.Scalar<string>("select NAME from T_ORA_LOAD where ID = 6"));
             db.DropTable(table.Name);
             Directory.Delete(dir, true);
         }
@@ -223,6 +243,10 @@ namespace OpenApi.Tests
             db.UnregistNotification();
             db.Execute("insert into T_ORA_NOTICE (ID) values (2)");
             Assert.False(notified.Wait(500));
+            db.RegistNotification(port, "select ID from T_ORA_NOTICE", callback);
+            db.Execute("insert into T_ORA_NOTICE (ID) values (3)");
+            Assert.True(notified.Wait(10000));
+            db.UnregistNotification();
             db.DropTable("T_ORA_NOTICE");
         }
 
