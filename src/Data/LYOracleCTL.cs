@@ -288,9 +288,8 @@ namespace OpenApi.Data
                 string[] cellValues = new string[table.Columns.Count];
                 for (int i = 0; i < cellValues.Length; i++)
                 {
-                    // Dates are written in the control file's mask, culture-free; DBNull is
-                    // written as an empty string.
-                    cellValues[i] = row[i] is DateTime date ? date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : row[i].ToString();
+                    // DBNull is written as an empty string.
+                    cellValues[i] = _CellText(row[i]);
                 }
                 AppendCTLData(cellValues);
             }
@@ -321,9 +320,8 @@ namespace OpenApi.Data
                 List<string> data = new List<string>();
                 foreach (var field in fields)
                 {
-                    // A null property value throws here; dates are written in the control file's mask.
-                    object value = field.GetValue(entity);
-                    data.Add(value is DateTime date ? date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : value.ToString());
+                    // A null property value throws here.
+                    data.Add(_CellText(field.GetValue(entity)));
                 }
                 AppendCTLData(data.ToArray());
             });
@@ -393,6 +391,14 @@ namespace OpenApi.Data
             string enclosedChar = EnclosedChar == char.MinValue ? string.Empty : EnclosedChar.ToString();
             // The enclosure character is doubled inside values, as SQL*Loader reads it.
             _CTLWriter.WriteLine(Array.ConvertAll(data, value => enclosedChar.Length == 0 ? value : value.Replace(enclosedChar, enclosedChar + enclosedChar)).Join(fieldTerminatedChar, enclosedChar));
+        }
+
+        /// <summary>
+        /// A value's text: dates in the control file's mask 'yyyy-mm-dd hh24:mi:ss', culture-free.
+        /// </summary>
+        static string _CellText(object value)
+        {
+            return value is DateTime date ? date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) : value.ToString();
         }
         #endregion
 
