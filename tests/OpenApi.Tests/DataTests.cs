@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Globalization;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using OpenApi.Data;
 using OpenApi.IO;
 using OpenApi.Security;
@@ -195,16 +193,7 @@ namespace OpenApi.Tests
             Assert.Equal("Li", li.Name);
             Assert.Equal(12.5m, li.Salary);
             Assert.Equal(birthday, li.Birthday);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            try
-            {
-                db.Execute(string.Format("update ly_person set BIRTHDAY={0} where ID=2", db.DateTimeToString(birthday.AddDays(1))));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            Culture.Run("en-US", () => db.Execute(string.Format("update ly_person set BIRTHDAY={0} where ID=2", db.DateTimeToString(birthday.AddDays(1)))));
             Assert.Equal(birthday.AddDays(1), db.Scalar<DateTime>("select BIRTHDAY from ly_person where ID=2"));
 
             li.Salary = 20m;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -84,17 +83,11 @@ namespace OpenApi.Tests
             Assert.Contains(_Env("USER").ToUpper(), db.GetAllUser());
 
             DateTime born = new DateTime(2001, 2, 3, 4, 5, 6);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            try
+            Culture.Run("en-US", () =>
             {
                 Assert.Equal(new List<int> { 1, 2, 3 }, new List<string> { "a", "b", "c" }.ConvertAll(name =>
                     new LYDataEntity<OraUser>(db, new OraUser { Name = name, Born = born }).Insert()));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
             LYDBContext context = new LYDBContext(db);
             context.CreateEntity<OraUser>().Execute("update {table} set NAME='x' where ID=3");
             context.CreateEntity<OraUser>().Execute("update {table} set NAME=NAME||'y' where ID=3");
@@ -183,9 +176,7 @@ namespace OpenApi.Tests
             data.Rows.Add(1, "a,b", born);
             data.Rows.Add(2, DBNull.Value);
             LYOracleCTL ctl = new LYOracleCTL(Path.Combine(dir, "table.ctl"), table.Name);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            try
+            Culture.Run("en-US", () =>
             {
                 ctl.CreateCTL(data);
                 ctl.Execute(userid);
@@ -196,11 +187,7 @@ namespace OpenApi.Tests
                     ctl.CreateCTL(new List<OraLoad> { new OraLoad { ID = id, Name = "e" + id, Born = born } });
                     ctl.Execute(userid);
                 }
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
             Assert.Equal(3, db.Scalar<int>("select count(*) from T_ORA_LOAD where BORN = " + db.DateTimeToString(born)));
             ctl = new LYOracleCTL(Path.Combine(dir, "file.ctl"), table.Name) { Direct = false, Skip = 1, FieldTerminated = LYOracleCTLFieldTerminatedChar.Tab };
             ctl.Fields = table.Fields;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
-using System.Threading;
 using OpenApi.Data;
 using Xunit;
 
@@ -112,16 +110,7 @@ namespace OpenApi.Tests
             Assert.Equal("Q2", page.ReadPage<SqlPerson>(1, 1)[0].Name);
 
             Assert.Equal("2001-02-05 04:05:06.000", db.Scalar(string.Format("select {0} from PERSON where ID=2", db.DateTimeToString("Born"))));
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            try
-            {
-                db.Execute(string.Format("update PERSON set Born={0} where ID=3", db.DateTimeToString(born)));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            Culture.Run("en-US", () => db.Execute(string.Format("update PERSON set Born={0} where ID=3", db.DateTimeToString(born))));
             Assert.Equal(born, db.Scalar<DateTime>("select Born from PERSON where ID=3"));
             Assert.InRange(db.GetDate(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             Assert.True(db.Truncate("PERSON"));
