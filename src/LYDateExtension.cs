@@ -124,7 +124,7 @@ namespace OpenApi
         {
             DateTime dt = new DateTime(year, 1, 1);
             // Uses the same offset as GetWeekOfYear, so this method is meant to reverse it. The
-            // result is the day before the start of the week, which callers adjust for.
+            // result is the first day of the week.
             var days = ((int)dt.DayOfWeek + (firstDayIsMonday ? 6 : 0)) % 7 - 1;
             days = (week - 1) * 7 - days - 1;
             return dt.AddDays(days);

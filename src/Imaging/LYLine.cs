@@ -241,7 +241,7 @@ namespace OpenApi.Imaging
 
             if (radius > 0)
             {
-                path.AddArc(rect, LYConvert.ToAngle(ra), -LYConvert.ToAngle((float)(Math.PI - a)));
+                path.AddArc(rect, ra, a);
                 path.StartFigure();
             }
 

@@ -121,7 +121,7 @@ namespace Oracle.DataAccess.Client
         /// </summary>
         internal static void Notify(string command)
         {
-            Match write = Regex.Match(command, @"^\s*(?:insert\s+into|update|delete\s+(?:from\s+)?|merge\s+into|truncate\s+table)\s+([\w$#.""]+)",
+            Match write = Regex.Match(command, @"^\s*(?:insert\s+into|update|delete(?:\s+from)?|merge\s+into|truncate\s+table)\s+([\w$#.""]+)",
                 RegexOptions.IgnoreCase);
             if (!write.Success)
             {

@@ -247,6 +247,9 @@ namespace OpenApi.Tests
             Assert.Equal(new PointF(10, 30), new PointF((float)Math.Round(turned.X2), turned.Y2));
             Assert.Null(new LYLine().CreatePath());
             Assert.NotNull(line.Add(new PointF(60, 0), 5));
+            // The corner of (0,0), (20,0), (20,20) with radius 4 is the quarter arc from (16,0) to (20,4).
+            GraphicsPath corner = new LYLine(new PointF(0, 0), new PointF(20, 0)).Add(new PointF(20, 20), 4);
+            Assert.DoesNotContain(corner.PathPoints, p => p.X < 15.9f && p.Y > 0.1f);
 
             Point[] square = { new Point(0, 0), new Point(10, 0), new Point(10, 10), new Point(0, 10) };
             Assert.True(LYPolygon.IsInPolygon(square, new Point(5, 5)));

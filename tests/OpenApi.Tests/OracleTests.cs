@@ -233,6 +233,9 @@ namespace OpenApi.Tests
             db.RegistNotification(port, "select ID from T_ORA_NOTICE", callback);
             db.Execute("insert into T_ORA_NOTICE (ID) values (3)");
             Assert.True(notified.Wait(10000));
+            notified.Reset();
+            db.Execute("delete from T_ORA_NOTICE where ID = 3");
+            Assert.True(notified.Wait(10000));
             db.UnregistNotification();
             db.DropTable("T_ORA_NOTICE");
         }
