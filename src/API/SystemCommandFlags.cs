@@ -11,7 +11,7 @@ namespace OpenApi.API
         SC_SIZE = 0xF000,
         SC_MOVE = 0xF010,
         SC_RESTORE = 0xF120,
-        SC_MINIMIZE = 0xFF020,
+        SC_MINIMIZE = 0xF020,
         SC_MAXIMIZE = 0xF030,
         SC_CLOSE = 0xF060
     }

@@ -54,7 +54,7 @@ namespace OpenApi.IO
         {
             // DOS time keeps seconds halved in 5 bits, then 6 bits of minutes and 5 of hours;
             // 0x6B3A gives 13:25:52.
-            int second = (header.ModifyTime & 0x1f) / 2;
+            int second = (header.ModifyTime & 0x1f) * 2;
             int minute = (header.ModifyTime & 0x7e0) >> 5;
             int hour = (header.ModifyTime & 0xf800) >> 11;
 

@@ -122,6 +122,12 @@ namespace OpenApi.Tests
             Assert.Equal(16, bytes.Length);
             Assert.Equal(44100, BitConverter.ToInt32(bytes, 4));
             Assert.Equal(format, new MemoryStream(bytes).WriteToStruct<LYWavFormat>());
+
+            // A zip entry's local header, modified at DOS time 0x6B3A on DOS date 0x5A21, then its name.
+            byte[] zip = { 80, 75, 3, 4, 20, 0, 0, 0, 0, 0, 0x3A, 0x6B, 0x21, 0x5A, 0, 0, 0, 0, 5, 0, 0, 0, 5, 0, 0, 0, 5, 0, 0, 0, 97, 46, 116, 120, 116 };
+            LYZipHelper entry = new LYZipHelper(new MemoryStream(zip));
+            Assert.Equal("a.txt", entry.FileName);
+            Assert.Equal(new DateTime(2025, 1, 1, 13, 25, 52), entry.ModifyDate);
         }
     }
 }
