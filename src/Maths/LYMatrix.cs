@@ -105,9 +105,7 @@ namespace OpenApi.Maths
             {
                 for (int j = 0; j < matrix.ColumnCount; j++)
                 {
-                    // Each element is rounded to 2 decimals, so every scalar product is rounded
-                    // too, including the one Inverse returns; e.g. 1/3 times 1 gives 0.33.
-                    result[i, j] = Math.Round(k * matrix[i, j],2);
+                    result[i, j] = k * matrix[i, j];
                 }
             }
             return result;
@@ -121,8 +119,7 @@ namespace OpenApi.Maths
         /// <returns></returns>
         public static LYMatrix operator*(LYMatrix matrix, double k)
         {
-            // This delegates so both operand orders give identical results, including the
-            // rounding.
+            // This delegates so both operand orders give identical results.
             return k * matrix;
         }
 
@@ -294,8 +291,7 @@ namespace OpenApi.Maths
                 throw new LYException("该矩阵没有逆！");
             }
             LYMatrix adjoint = this.Adjoint();
-            // The inverse is the adjugate divided by the determinant; going through the scalar
-            // operator rounds each entry to 2 decimals.
+            // The inverse is the adjugate divided by the determinant.
             return (1 / norm) * adjoint;
         }
         #endregion

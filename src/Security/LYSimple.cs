@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 
 namespace OpenApi.Security
 {
@@ -106,9 +107,19 @@ namespace OpenApi.Security
         /// </summary>
         public bool IsSimple(string cipher)
         {
-            Byte[] bin = Convert.FromBase64String(cipher);
+            Byte[] bin = new Byte[0];
 
-            return bin[0] == (byte)'L'
+            try
+            {
+                bin = Convert.FromBase64String(cipher);
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+
+            return bin.Length > 1
+                && bin[0] == (byte)'L'
                 && bin[1] == (byte)'Y';
         }
         
@@ -252,8 +263,15 @@ namespace OpenApi.Security
 
                 int yu  = (int)( v / length );
                 int xia = (int)( v % length );
+                string mid = string.Empty;
 
-                list.Add( string.Format("{0}{1}", code.Substring(yu, 1), code.Substring( xia, 1) ));
+                // 高位超出码表时继续进位，DecryptCode 逐位读回
+                for ( ; yu >= length; yu /= length )
+                {
+                    mid = code.Substring( yu % length, 1 ) + mid;
+                }
+
+                list.Add( string.Format("{0}{1}{2}", code.Substring(yu, 1), mid, code.Substring( xia, 1) ));
             }
 
             return list.Join(" ");
@@ -300,12 +318,26 @@ namespace OpenApi.Security
         public static string CreateKey(int length)
         {
             // 随机秘钥长度
-            Random r1 = new Random( length );
+            Random r1 = new _CryptoRandom();
             int keyNumber = r1.Next(length > 32 ? 32 : length) + 1;
-            Random r2 = new Random(length + keyNumber);
+            Random r2 = new _CryptoRandom();
             string key = r2.NextSymbol( keyNumber );
 
             return key;
+        }
+
+        // 以密码学随机数生成器为源的随机数
+        private class _CryptoRandom : Random
+        {
+            private readonly RandomNumberGenerator _Rng = RandomNumberGenerator.Create();
+
+            protected override double Sample()
+            {
+                Byte[] buffer = new Byte[4];
+                _Rng.GetBytes( buffer );
+
+                return BitConverter.ToUInt32( buffer, 0 ) / 4294967296.0;
+            }
         }
     }
 }

@@ -126,11 +126,11 @@ namespace OpenApi.Security
            }
         }
 
-        // 设置自定义密钥
+        // 设置自定义密钥（不写入头部，解密时由调用者提供）
         public void SetKey(Byte[] key)
         {
-            this.IncludeKey = true;
-            Length = key.Length;
+            this.IncludeKey = false;
+            Length = 0;
             this.Key = key;
         }
 

@@ -189,8 +189,10 @@ namespace OpenApi.Tests
             Assert.Equal(new double[,] { { 30, 70 }, { 20, 50 } }, (a * b).ToArray());
             Assert.Equal(new double[,] { { 4, 2 }, { 7, 6 } }, a.Transpose().ToArray());
             Assert.Equal(new double[,] { { 6, -7 }, { -2, 4 } }, a.Adjoint().ToArray());
-            Assert.Equal(new double[,] { { 0.6, -0.7 }, { -0.2, 0.4 } }, a.Inverse().ToArray());
+            Assert.Equal(new double[,] { { 6 * 0.1, -7 * 0.1 }, { -2 * 0.1, 4 * 0.1 } }, a.Inverse().ToArray());
             Assert.Equal(new double[,] { { 0.25 } }, LYMatrix.Create(new double[,] { { 4 } }).Inverse().ToArray());
+            Assert.Equal(new double[,] { { 0.125 } }, LYMatrix.Create(new double[,] { { 8 } }).Inverse().ToArray());
+            Assert.Equal(new double[,] { { 0.125, 0.005 } }, (LYMatrix.Create(new double[,] { { 0.25, 0.01 } }) * 0.5).ToArray());
             Assert.Throws<LYException>(() => LYMatrix.Create(new double[,] { { 1, 2 }, { 2, 4 } }).Inverse());
         }
     }

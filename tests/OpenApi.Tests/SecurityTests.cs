@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using OpenApi.Security;
 using Xunit;
@@ -24,10 +25,11 @@ namespace OpenApi.Tests
         {
             LYSimple simple = new LYSimple();
             string key = LYSimple.CreateKey(16);
-            Assert.Equal(key, LYSimple.CreateKey(16));
+            Assert.NotEqual(1, Enumerable.Range(0, 4).Select(i => LYSimple.CreateKey(16)).Distinct().Count());
             Assert.InRange(key.Length, 1, 16);
             string cipher = simple.Encrypt("你好, text", key);
             Assert.Equal("你好, text", simple.Decrypt(cipher, key));
+            Assert.NotEqual("你好, text", simple.Decrypt(simple.Encrypt("你好, text", "secret"), "other"));
         }
 
         [Fact]
@@ -36,6 +38,8 @@ namespace OpenApi.Tests
             LYSimple simple = new LYSimple();
             string plain = Convert.ToBase64String(Encoding.UTF8.GetBytes("plain text"));
             Assert.False(simple.IsSimple(plain));
+            Assert.False(simple.IsSimple("plain text"));
+            Assert.False(simple.IsSimple(simple.Encrypt("")));
             Assert.Throws<LYSecurityException>(() => simple.Decrypt(plain));
             Assert.Throws<LYSecurityException>(() => simple.Decrypt("not a cipher!"));
         }
@@ -48,6 +52,7 @@ namespace OpenApi.Tests
             Assert.Equal("Hi!", simple.DecryptCode("BK Br Ah"));
             Assert.Equal("48 69", simple.EncryptCode("Hi", "0123456789ABCDEF"));
             Assert.Equal("Hi", simple.DecryptCode("48 69", "0123456789ABCDEF"));
+            Assert.Equal("你好", simple.DecryptCode(simple.EncryptCode("你好")));
         }
 
         [Fact]
