@@ -78,7 +78,12 @@ namespace OpenApi
         /// <returns></returns>
         public static Version GetAssemblyVersion(string assemblyFile)
         {
-            return new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(assemblyFile).ProductVersion);
+            var info = System.Diagnostics.FileVersionInfo.GetVersionInfo(assemblyFile);
+            // The product version text may carry a suffix, as "1.0.0+commit" or "1.0.0-beta", so
+            // its leading numbers are read; without them the numeric product version is used.
+            var match = System.Text.RegularExpressions.Regex.Match(info.ProductVersion ?? "", @"^\d+(\.\d+){1,3}");
+            if (match.Success) return new Version(match.Value);
+            return new Version(info.ProductMajorPart, info.ProductMinorPart, info.ProductBuildPart, info.ProductPrivatePart);
         }
         /// <summary>
         /// 获取程序集名

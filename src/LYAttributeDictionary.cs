@@ -12,8 +12,8 @@ namespace OpenApi
     {
         #region 公共函数
         /// <summary>
-        /// Keyed by "type full name,attribute full name". Lists and single class attributes share
-        /// this key format, so for the same pair whichever entry is stored first stays.
+        /// Keyed by "type full name,attribute full name" for lists, with ",class" after it for
+        /// single class attributes, so both can be stored for the same pair.
         /// </summary>
         static ConcurrentDictionary<string, object> _Cache = new ConcurrentDictionary<string, object>();
         /// <summary>
@@ -109,7 +109,7 @@ namespace OpenApi
         /// <param name="attributes"></param>
         public static void Add<TAttribute>(Type type, TAttribute attribute) where TAttribute : Attribute
         {
-            var key = string.Format("{0},{1}", type.FullName, typeof(TAttribute).FullName);
+            var key = string.Format("{0},{1},class", type.FullName, typeof(TAttribute).FullName);
             _Cache.TryAdd(key, attribute);
         }
 
@@ -162,7 +162,7 @@ namespace OpenApi
         /// <returns></returns>
         public static bool GetClass<TAttribute>(Type type, ref TAttribute attribute) where TAttribute : Attribute
         {
-            var key = string.Format("{0},{1}", type.FullName, typeof(TAttribute).FullName);
+            var key = string.Format("{0},{1},class", type.FullName, typeof(TAttribute).FullName);
 
             object obj;
             var flag = _Cache.TryGetValue(key, out obj);
@@ -204,6 +204,8 @@ namespace OpenApi
                 object c;
                 _Cache.TryRemove(key, out c);
             }
+            object cls;
+            _Cache.TryRemove(key + ",class", out cls);
         }
 
         /// <summary>

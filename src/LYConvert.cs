@@ -21,12 +21,16 @@ namespace OpenApi
             if (conversionType == value.GetType() || !(value is IConvertible))
                 return value;
 
+            // A nullable target converts to its underlying type; a failed conversion still gives
+            // null, the new instance of the nullable type.
+            Type type = Nullable.GetUnderlyingType(conversionType) ?? conversionType;
+
             // Enum.Parse accepts a member name or its number written as text. An unknown name
             // throws, because this call is outside the try.
-            if (conversionType.IsEnum)
-                return Enum.Parse(conversionType, value.ToString());
+            if (type.IsEnum)
+                return Enum.Parse(type, value.ToString());
 
-            if (conversionType == typeof(bool) && value is string)// 兼容数据库的true/false格式
+            if (type == typeof(bool) && value is string)// 兼容数据库的true/false格式
             {
                 string strValue = value as string;
                 // Empty, "0" and "false" in any case become false; every other string becomes
@@ -36,7 +40,7 @@ namespace OpenApi
 
             try
             {
-                return Convert.ChangeType(value, conversionType);
+                return Convert.ChangeType(value, type);
             }
             catch
             {

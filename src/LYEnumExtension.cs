@@ -22,9 +22,10 @@ namespace OpenApi
             }
 
             T result;
-            // TryParse also accepts numeric strings that are not defined, so the fallback is used
-            // only for text that cannot be parsed at all.
-            if (!Enum.TryParse<T>(value, out result))
+            // TryParse also accepts numeric strings that are not defined; such a number is no
+            // member either, so it takes the fallback too, except in a flags enum, where it may
+            // combine members.
+            if (!Enum.TryParse<T>(value, out result) || !(Enum.IsDefined(typeof(T), result) || typeof(T).IsDefined(typeof(FlagsAttribute), false)))
 	        {
                 result = enumValue;
 	        }
@@ -59,8 +60,8 @@ namespace OpenApi
         /// <returns></returns>
         public static T ToEnum<T>(this int value, T enumValue) where T : struct
         {
-            // Goes through a numeric string, so a value outside the defined members still becomes
-            // that value and the fallback is not used.
+            // Goes through a numeric string, so a value outside the defined members takes the
+            // fallback.
             return value.ToString().ToEnum<T>(enumValue);
         }
 

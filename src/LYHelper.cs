@@ -31,10 +31,11 @@ namespace OpenApi
             {
                 postMessage = _CreateBaseData(data, parameterName, index);
             }
-            else if (parameterType.IsGenericType || parameterType.IsArray)
+            else if ((parameterType.IsGenericType || parameterType.IsArray) && data is System.Collections.IEnumerable)
             {
                 // Collections ignore the caller's index; each element is numbered from 0 by its
-                // position.
+                // position. A generic type that is not enumerable, as a dictionary's key/value
+                // pair, is posted as an object.
                 postMessage = _CreateGenericData(data, parameterName);
             }
             else if (data is Data.ILYDataEntity)
@@ -128,8 +129,7 @@ namespace OpenApi
         }
 
         /// <summary>
-        /// dynamic lets the enumeration work for any array or generic type; a generic type that is
-        /// not enumerable fails at run time.
+        /// dynamic lets the enumeration work for any enumerable array or generic type.
         /// </summary>
         private static string _CreateGenericData(dynamic data, string parameterName)
         {
@@ -167,7 +167,7 @@ namespace OpenApi
             {
                 json = _CreateObjectJsonMessage(instance);
             }
-            else if (instanceType.IsGenericType || instanceType.IsArray)
+            else if ((instanceType.IsGenericType || instanceType.IsArray) && instance is System.Collections.IEnumerable)
             {
                 json = _CreateGenericJsonMessage(instance);
             }
@@ -220,11 +220,12 @@ namespace OpenApi
             else
             {
                 Type instanceType = instance.GetType();
-                // Enums and dates are quoted using ToString(); other base types (numbers,
-                // booleans) are inserted as ToString() output, so a bool gives "True" here, not
-                // "true".
+                // Enums and dates are quoted using ToString(); a bool gives the JSON literal true
+                // or false, and other base types (numbers, char) are inserted as ToString() output.
                 if (instanceType.IsEnum || instanceType.Name == "DateTime")
                     value = string.Format("\"{0}\"", instance.ToString());
+                else if (instance is bool)
+                    value = instance.ToValueString();
                 else
                     value = instance.ToString();
             }
@@ -285,7 +286,7 @@ namespace OpenApi
             {
                 xml = _CreateBaseXmlMessage(instance);
             }
-            else if (instanceType.IsGenericType || instanceType.IsArray)
+            else if ((instanceType.IsGenericType || instanceType.IsArray) && instance is System.Collections.IEnumerable)
             {
                 xml = _CreateGenericXmlMessage(instance);
             }

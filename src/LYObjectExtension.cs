@@ -63,6 +63,7 @@ namespace OpenApi
                 case "Decimal":
                 case "Double":
                 case "Single":
+                case "SByte":
                 case "Byte":
                 case "Int16":
                 case "Int32":
@@ -70,13 +71,15 @@ namespace OpenApi
                 case "UInt16":
                 case "UInt32":
                 case "UInt64":
-                    value = objectValue.ToString();
+                    // JSON numbers take a decimal point whatever the current culture.
+                    value = System.Convert.ToString(objectValue, System.Globalization.CultureInfo.InvariantCulture);
                     break;
-                // Enums and char are quoted; plain objects yield an empty string, not a JSON value.
+                // Enums and char are quoted; plain objects yield an empty string, not a JSON value,
+                // and so does a generic type that is not enumerable, as a dictionary's key/value pair.
                 default:
                     if (objType.IsEnum || objType == typeof(char))
                         value = string.Format("\"{0}\"", objectValue.ToString().WebEscape());
-                    else if (objType.IsGenericType || objType.IsArray)
+                    else if ((objType.IsGenericType || objType.IsArray) && objectValue is System.Collections.IEnumerable)
                     {
                         value = _GetArrayValue(objectValue);
                     }

@@ -71,6 +71,7 @@ namespace OpenApi.Tests
             Assert.Equal(0, LYConvert.ChangeType("", typeof(int)));
             Assert.Equal(DayOfWeek.Friday, "Friday".Convert<DayOfWeek>());
             Assert.Equal(DayOfWeek.Monday, "Someday".Convert<DayOfWeek>(DayOfWeek.Monday));
+            Assert.Equal(5, LYConvert.ChangeType("5", typeof(int?)));
             Assert.Equal(111.3195, LYConvert.GetDistance(0, 0, 0, 1));
             Assert.Equal(37, LYConvert.CMToPixel(1, 96));
         }
@@ -112,6 +113,7 @@ namespace OpenApi.Tests
             Assert.Equal(Color.Blue, "Blue".ToEnum<Color>());
             Assert.Equal(Color.Red, "Pink".ToEnum(Color.Red));
             Assert.Equal(Color.Green, 1.ToEnum<Color>());
+            Assert.Equal(Color.Red, 5.ToEnum(Color.Red));
             Assert.Equal("Green", "绿".ToLYEnum<Color>().Name);
             Assert.Equal("Blue", "Pink".ToLYEnum(Color.Blue).ToString());
             Assert.Equal("红", 0.ToLYEnum<Color>().ToString());
@@ -128,6 +130,10 @@ namespace OpenApi.Tests
             List<TagAttribute> cached = new List<TagAttribute>();
             Assert.True(LYAttributeDictionary.Get<TagAttribute>(typeof(Item), cached));
             Assert.Same(attributes[0], cached[0]);
+            // A class attribute and the member list of the same pair are kept apart.
+            TagAttribute tag = null;
+            LYAttributeDictionary.GetClass<TagAttribute>(typeof(Color), ref tag);
+            Assert.False(LYAttributeDictionary.Get<TagAttribute>(typeof(Color), new List<TagAttribute>()));
         }
 
         [Fact]
@@ -142,6 +148,9 @@ namespace OpenApi.Tests
                 Assert.Contains("Assembly: Example 1.0.0.0", output);
             }
             Assert.Equal(new Version(1, 0, 0), LYAssembly.GetAssemblyVersion(typeof(LYAssembly).Assembly.Location));
+            // The tests' product version carries "+commit"; a config file has none.
+            Assert.Equal(new Version(1, 0, 0), LYAssembly.GetAssemblyVersion(typeof(CoreTests).Assembly.Location));
+            Assert.Equal(new Version(0, 0, 0, 0), LYAssembly.GetAssemblyVersion(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
         }
 
         [Fact]
@@ -168,6 +177,10 @@ namespace OpenApi.Tests
             var data = new { Name = "a\"b", Price = 1.5m, Day = DayOfWeek.Friday, Grade = 'A', On = true };
             Assert.Equal("\"message\":{\"Name\":\"a\\\"b\",\"Price\":1.5,\"Day\":\"Friday\",\"Grade\":\"A\",\"On\":true}", LYHelper.JsonSerializer(data));
             Assert.Equal("[{\"Id\":7,\"Name\":\"x\"}]", LYHelper.JsonSerializer(new[] { item }, false));
+            Assert.Equal("[true,false]", LYHelper.JsonSerializer(new[] { true, false }, false));
+            Assert.Equal("[{\"Key\":\"a\",\"Value\":1}]", LYHelper.JsonSerializer(new Dictionary<string, int> { { "a", 1 } }, false));
+            Assert.Equal("", new KeyValuePair<string, int>("a", 1).ToValueString());
+            Culture.Run("de-DE", () => Assert.Equal("[1.5,-2]", new object[] { 1.5, (sbyte)-2 }.ToValueString()));
         }
 
         [Fact]
