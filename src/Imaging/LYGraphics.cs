@@ -54,6 +54,7 @@ namespace OpenApi.Imaging
             g = Graphics.FromImage(image);
             LYGraphics image_g = new LYGraphics(g);
             image_g.DrawText(text, textRect, style);
+            image_g.Dispose();
             return image;
         }
 
@@ -70,6 +71,7 @@ namespace OpenApi.Imaging
             g = Graphics.FromImage(image);
             LYGraphics image_g = new LYGraphics(g);
             image_g.DrawWord(text, point, positions, rect, style);
+            image_g.Dispose();
             return image;
         }
 
@@ -85,6 +87,7 @@ namespace OpenApi.Imaging
             g = Graphics.FromImage(image);
             LYGraphics image_g = new LYGraphics(g);
             image_g.DrawWord(text, point, styles);
+            image_g.Dispose();
             return image;
         } 
         #endregion
@@ -261,7 +264,7 @@ namespace OpenApi.Imaging
             if (style.BackgroundImage != null)
             {
                 rect.Inflate(-1, -1);
-                tpath = LYPath.CreateTrianglePath(rect);
+                tpath = LYPath.CreateTrianglePath(rect, angle);
                 this.FillImage(style.BackgroundImage, style.Layout, tpath);
             }
             return path;
@@ -696,20 +699,26 @@ namespace OpenApi.Imaging
         void _FillNone(Image image, GraphicsPath path)
         {
             // The clipped bitmap starts at the path's top-left corner, and so does the brush.
-            using (TextureBrush brush = new TextureBrush(LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter), WrapMode.Clamp))
+            Bitmap bitmap = LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
+            using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Clamp))
             {
                 brush.TranslateTransform(path.ToRectangle().X, path.ToRectangle().Y);
                 this.Graphics.FillPath(brush, path);
             }
+            // Clipping gives back the image itself when the path is larger than it; only a new
+            // bitmap is released.
+            if (bitmap != image) bitmap.Dispose();
         }
 
         void _FillTite(Image image, GraphicsPath path)
         {
-            using (TextureBrush brush = new TextureBrush(LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter), WrapMode.Tile))
+            Bitmap bitmap = LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
+            using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Tile))
             {
                 brush.TranslateTransform(path.ToRectangle().X, path.ToRectangle().Y);
                 this.Graphics.FillPath(brush, path);
             }
+            if (bitmap != image) bitmap.Dispose();
         }
 
         void _FillCenter(Image image, GraphicsPath path)
@@ -734,6 +743,7 @@ namespace OpenApi.Imaging
                 p.Y = rect.Y + (rect.Height - image.Height) / 2f;
                 this.Graphics.DrawImage(bitmap, new Rectangle((int)p.X, (int)p.Y, bitmap.Width, bitmap.Height));
             }
+            if (bitmap != image) bitmap.Dispose();
         }
 
         /// <summary>
@@ -744,9 +754,11 @@ namespace OpenApi.Imaging
         {
             Bitmap bitmap = (Bitmap)image;
             RectangleF rect = path.ToRectangle();
-            bitmap = LYImage.Zoom(bitmap, rect.Width, rect.Height);
-            bitmap = LYImage.Clipping(bitmap, path, ContentAlignment.MiddleCenter);
+            Bitmap zoom = LYImage.Zoom(bitmap, rect.Width, rect.Height);
+            bitmap = LYImage.Clipping(zoom, path, ContentAlignment.MiddleCenter);
             this.Graphics.DrawImage(bitmap, rect);
+            bitmap.Dispose();
+            zoom.Dispose();
         }
 
         void _FillZoom(Image image, GraphicsPath path)
@@ -755,12 +767,14 @@ namespace OpenApi.Imaging
             // The image is scaled to fit within the bounds and then centred. For example, a 100x50
             // image scaled to 80x40 in an 80x80 area gets a vertical offset of 20.
             SizeF size = LYImage.GetZoomSize((Bitmap)image, (int)rect.Width, (int)rect.Height);
-            Bitmap newImage = LYImage.Zoom((Bitmap)image, size.Width, size.Height);
-            newImage = LYImage.Clipping(newImage, path, ContentAlignment.MiddleCenter);
+            Bitmap zoom = LYImage.Zoom((Bitmap)image, size.Width, size.Height);
+            Bitmap newImage = LYImage.Clipping(zoom, path, ContentAlignment.MiddleCenter);
             PointF p = new PointF();
             p.X = rect.X + (rect.Width - (int)newImage.Width) / 2f;
             p.Y = rect.Y + (rect.Height - (int)newImage.Height) / 2f;
             this.Graphics.DrawImage(newImage, p);
+            newImage.Dispose();
+            zoom.Dispose();
         }
 
         /// <summary>

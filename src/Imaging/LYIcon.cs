@@ -175,7 +175,8 @@ namespace OpenApi.Imaging
                 });
             }
 
-            return groups;
+            // A file without that icon group gets the default icon, as other sources do.
+            return groups.Count > 0 ? groups : _ReadEmptyIcon(LYFileType.PE);
         }
 
         private List<LYIconGroup> _ReadIconFromExtension(string extension, LYFileType fileType)
@@ -348,15 +349,18 @@ namespace OpenApi.Imaging
                 size.Width = 256;
             }
 
-            float ratio = default(float);
+            float ratio = float.MinValue;
             icons.ForEach((ico) =>
             {
                 // Scores each image by sin(width / wanted * 90°), which peaks at 1 when the widths
                 // match and falls off on both sides. For a wanted width of 32: 16 gives sin 45° ≈
-                // 0.71, 32 gives 1, 48 gives sin 135° ≈ 0.71, and 64 gives sin 180° ≈ 0. A stored
-                // width of 0 means 256. Only a strictly higher score replaces the pick, so on a
-                // tie the earlier image wins.
-                float r = (float) Math.Sin(LYConvert.ToRadian((float)((ico.Width == 0 ? 256 : ico.Width) / (float)(size.Width) * 90)));
+                // 0.71, 32 gives 1, 48 gives sin 135° ≈ 0.71, and 64 gives sin 180° ≈ 0. Past twice
+                // the wanted width the score goes on falling as 2 - width / wanted, so 96 gives -1
+                // and 128 gives -2. A stored width of 0 means 256. The first image is taken
+                // whatever its score, and only a strictly higher score replaces it, so on a tie the
+                // earlier image wins.
+                float scale = (ico.Width == 0 ? 256 : ico.Width) / (float)(size.Width);
+                float r = scale <= 2 ? (float) Math.Sin(LYConvert.ToRadian(scale * 90)) : 2 - scale;
 
                 if (r > ratio)
                 {
@@ -495,9 +499,16 @@ namespace OpenApi.Imaging
 
             using (MemoryStream stream = new MemoryStream())
             {
-                // Saving and reloading the icon lets Bitmap decode it as an .ico image.
+                // Saving and reloading the icon lets Bitmap decode it as an .ico image. The saved
+                // icon is read from its start, and copied, since a bitmap read from a stream needs
+                // that stream for as long as it lives.
                 icon.Save(stream);
-                image = new Bitmap(stream);
+                icon.Dispose();
+                stream.Position = 0;
+                using (Bitmap saved = new Bitmap(stream))
+                {
+                    image = new Bitmap(saved);
+                }
             }
 
             return image;

@@ -281,6 +281,8 @@ namespace OpenApi.Imaging
 
             gp.Graphics.SetClip(region, CombineMode.Intersect);
             gp.Graphics.DrawImage(image, 0, 0, rect, GraphicsUnit.Pixel);
+            gp.Dispose();
+            region.Dispose();
 
             return bitmap;
         }

@@ -21,15 +21,15 @@ namespace OpenApi.Imaging
         /// </summary>
         public static RectangleF ToRectangle(this GraphicsPath path)
         {
-            // Left and Top start at Int32.MaxValue so the first point always replaces them; Right
-            // and Bottom start at zero, so a path lying wholly at negative coordinates keeps Right
-            // or Bottom at zero.
+            // Left and Top start at Int32.MaxValue and Right and Bottom at Int32.MinValue, so the
+            // first point always replaces them, at negative coordinates too.
             RECT rect = new RECT();
 
             rect.Top = rect.Left = Int32.MaxValue;
+            rect.Bottom = rect.Right = Int32.MinValue;
 
-            // An empty path leaves Left and Top at Int32.MaxValue and Right and Bottom at zero, so
-            // the result is not a valid rectangle.
+            // An empty path leaves Left and Top at Int32.MaxValue and Right and Bottom at
+            // Int32.MinValue, so the result is not a valid rectangle.
             foreach (PointF p in path.PathData.Points)
             {
                 // Each coordinate is rounded to whole pixels, so the result has integer edges,

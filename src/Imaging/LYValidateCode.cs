@@ -140,6 +140,7 @@ namespace OpenApi.Imaging
                 _DrawNoise(g.Graphics, new Rectangle(0, 0, size.Width, size.Height), style[0]);
 
             g.DrawWord(code, 0, 0, style);
+            g.Dispose();
 
             return image;
         }
@@ -258,9 +259,12 @@ namespace OpenApi.Imaging
 
             // A 1×1 bitmap only provides a graphics context for measuring the text before the real
             // image size is known.
-            LYGraphics g = LYGraphics.FromImage(new Bitmap(1, 1));
+            Bitmap measure = new Bitmap(1, 1);
+            LYGraphics g = LYGraphics.FromImage(measure);
 
             RectangleF rect = g.MeasureWordRange(code, style);
+            g.Dispose();
+            measure.Dispose();
 
             // The image size is the measured text size truncated to whole pixels.
             Bitmap image = new Bitmap((int)rect.Width, (int)rect.Height);
@@ -273,6 +277,7 @@ namespace OpenApi.Imaging
                 _DrawNoise(g.Graphics, rect, style[0]);
 
             g.DrawWord(code, new PointF(0, 0), style);
+            g.Dispose();
 
             return image;
         }

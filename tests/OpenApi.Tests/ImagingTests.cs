@@ -129,6 +129,14 @@ namespace OpenApi.Tests
             Assert.Equal(Color.Red.ToArgb(), canvas.GetPixel(45, 45).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), canvas.GetPixel(55, 55).ToArgb());
             Assert.Equal(Color.White.ToArgb(), canvas.GetPixel(65, 65).ToArgb());
+
+            // A triangle turned upside down shows its image below the centre (30,30), not above.
+            canvas = Canvas(60, 60);
+            using (LYGraphics g = LYGraphics.FromImage(canvas))
+            {
+                g.DrawTriangle(new RectangleF(10, 10, 40, 40), 180, new LYStyle { BackgroundImage = RedBlue(60, 60) });
+            }
+            Assert.Equal(new[] { Color.White.ToArgb(), Color.Blue.ToArgb() }, new[] { canvas.GetPixel(30, 15).ToArgb(), canvas.GetPixel(31, 44).ToArgb() });
         }
 
         [Fact]
@@ -238,6 +246,7 @@ namespace OpenApi.Tests
             PointF[] diamond = { new PointF(50, 10), new PointF(90, 50), new PointF(50, 90), new PointF(10, 50), new PointF(50, 10) };
             Assert.True(new RectangleF(10, 10, 80, 80).Contains(LYPath.CreatePath(diamond, 10).ToRectangle()));
             Assert.True(new RectangleF(33, 30, 34, 30).Contains(LYPath.CreateTrianglePath(new PointF(50, 50), 20, 0, 5).ToRectangle()));
+            Assert.Equal(new RectangleF(-40, -30, 20, 10), LYPath.CreateRectanglePath(new RectangleF(-40, -30, 20, 10)).ToRectangle());
 
             LYLine line = new LYLine(new PointF(0, 0), new PointF(30, 40));
             Assert.Equal(50, line.Length);
@@ -305,6 +314,8 @@ namespace OpenApi.Tests
                 Bitmap small = icon.CreateImage(16, 16), large = icon.CreateImage(32, 32);
                 Assert.Equal(new Size(32, 32), large.Size);
                 Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb() }, new[] { small.GetPixel(8, 8).ToArgb(), large.GetPixel(8, 8).ToArgb() });
+                // Both images are more than three times as wide as 5: the smaller one is taken.
+                Assert.Equal(Color.Red.ToArgb(), icon.CreateImage(5, 5).GetPixel(2, 2).ToArgb());
             }
 
             Assert.Equal((IntPtr)0x1001, LYIcon.GetSystemSmallIconList());
