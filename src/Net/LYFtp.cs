@@ -216,9 +216,9 @@ namespace OpenApi.Net
                throw LYIOException.FileExists( destFile );
             }
 
+            byte[] buffer = this.DownloadToBuffer( fileName );
             using( FileStream stream = file.Open( FileMode.Create, FileAccess.Write ) )
             {
-                byte[] buffer = this.DownloadToBuffer( fileName );
                 stream.Write( buffer, 0, buffer.Length );
             }
         }
@@ -230,11 +230,16 @@ namespace OpenApi.Net
 
         public void Upload( string fileName, string remoteFileName )
         {
+            FileInfo file = new FileInfo(fileName);
+            if (!file.Exists)
+            {
+                throw LYIOException.FileNotExists( fileName );
+            }
+
             FtpWebRequest request = this._Connect(remoteFileName);
             request.Method = WebRequestMethods.Ftp.UploadFile;
             using (Stream stream = request.GetRequestStream())
             {
-                FileInfo file = new FileInfo(fileName);
                 if (file.Exists)
                 {
                     using ( FileStream fileStream = file.OpenRead() )

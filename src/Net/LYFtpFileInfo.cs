@@ -32,7 +32,7 @@ namespace OpenApi.Net
                     this.Path = string.Empty;
                 }
 
-                if ( this.Path.Contains( this.Name ))
+                if ( this.Path == this.Name || this.Path.EndsWith( "/" + this.Name ))
                 {
                     return this.Path;
                 }
@@ -41,7 +41,7 @@ namespace OpenApi.Net
             }
         }
 
-        public int Size
+        public long Size
         {
             get;
             private set;
@@ -88,7 +88,7 @@ namespace OpenApi.Net
 
                 if (!this.IsFolder)
                 {
-                    this.Size = m.Groups[3].Value.Convert<int>();
+                    this.Size = m.Groups[3].Value.Convert<long>();
                 }
             }
         }
@@ -105,7 +105,7 @@ namespace OpenApi.Net
 
             if (m.Value != string.Empty)
             {
-                this.Size = m.Groups[5].Value.Convert<int>(); // FileSize
+                this.Size = m.Groups[5].Value.Convert<long>(); // FileSize
 
                 // 获取文件名
                 string fileName = m.Groups[6].Value;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using OpenApi.IO;
 using OpenApi.Net;
 using Xunit;
@@ -30,6 +31,8 @@ namespace OpenApi.Tests
             Process.Start("chmod", "g+s,+t " + Path.Combine(folder, "sub")).WaitForExit();
             File.WriteAllText(Path.Combine(folder, "new.txt"), "12345");
             File.WriteAllText(Path.Combine(folder, "old.log"), "1");
+            // Over 2 GB, sparse.
+            using (FileStream log = File.OpenWrite(Path.Combine(folder, "old.log"))) { log.SetLength(3L << 30); }
             // Listed with a year instead of a time: "Jan 16  2007".
             File.SetLastWriteTime(Path.Combine(folder, "old.log"), new DateTime(2007, 1, 16, 12, 0, 0));
 
@@ -37,6 +40,7 @@ namespace OpenApi.Tests
             Assert.Equal(new[] { "new.txt", "old.log", "sub" }, all.Select(f => string.Format("{0}", f)).OrderBy(n => n));
             Assert.Equal(5, all["new.txt"].Size);
             Assert.Equal(2007, all["old.log"].CreateDate.Year);
+            Assert.Equal(3L << 30, all["old.log"].Size);
             Assert.True(all["sub"].IsFolder);
             Assert.Equal("sub", ftp.ListDirectores().Single().Name);
             Assert.Equal(new[] { "new.txt", "old.log" }, ftp.ListFiles().Select(f => f.Name).OrderBy(n => n));
@@ -65,7 +69,11 @@ namespace OpenApi.Tests
 
             ftp.Download("copy.bin", dest);
             Assert.Equal(data, File.ReadAllBytes(dest));
+            Assert.Throws<WebException>(() => ftp.Download("missing.bin", dest));
+            Assert.Equal(data, File.ReadAllBytes(dest));
             Assert.Throws<LYIOException>(() => ftp.Download("copy.bin", dest, false));
+            Assert.Throws<LYIOException>(() => ftp.Upload(source + ".gone", "copy.bin"));
+            Assert.Equal(data, ftp.DownloadToBuffer("copy.bin"));
 
             ftp.Delete("copy.bin");
             Assert.False(File.Exists(Path.Combine(Root, "transfer", "copy.bin")));
@@ -74,9 +82,10 @@ namespace OpenApi.Tests
         [Fact]
         public void ReadsWindowsListingLines()
         {
-            LYFtpFileInfo folder = new LYFtpFileInfo("pub"), file = new LYFtpFileInfo("pub");
+            LYFtpFileInfo folder = new LYFtpFileInfo("pub"), file = new LYFtpFileInfo("pub"), image = new LYFtpFileInfo("pub/images");
             folder.GetWindowsFileInfo("05-17-12  03:32PM       <DIR>          Directory for SDK's");
             file.GetWindowsFileInfo("05-17-12  03:29PM           1208121154 Soft-110403.rar");
+            image.GetWindowsFileInfo("05-17-12  03:29PM           4208121154 image");
 
             Assert.True(folder.IsFolder);
             Assert.Equal("Directory for SDK's", folder.Name);
@@ -84,6 +93,8 @@ namespace OpenApi.Tests
             Assert.Equal(1208121154, file.Size);
             Assert.Equal(new DateTime(2012, 5, 17, 15, 29, 0), file.CreateDate);
             Assert.Equal("pub/Soft-110403.rar", file.FullName);
+            Assert.Equal(4208121154, image.Size);
+            Assert.Equal("pub/images/image", image.FullName);
         }
     }
 }
