@@ -124,9 +124,8 @@ namespace OpenApi.Data
 
         public override string DateTimeToString(DateTime value)
         {
-            // Access date literals are wrapped in '#', formatted with the current culture's
-            // DateTime.ToString().
-            return string.Format("#{0}#", value.ToString());
+            // Access date literals are wrapped in '#' and read month first, whatever the culture.
+            return string.Format("#{0}#", value.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public override string DateTimeToString(string fieldName)

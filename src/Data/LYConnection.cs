@@ -3,6 +3,7 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using System.Configuration;
+using System.Linq;
 using OpenApi.IO;
 using System.Text.RegularExpressions;
 using OpenApi;
@@ -142,10 +143,11 @@ namespace OpenApi.Data
             if (connStrs.Count > 0)
             {
                 ConnectionStringSettings connSetting;
-                // An empty name selects the first configured connection string.
+                // An empty name selects the first connection string of the application's own config,
+                // not one it inherits from machine.config.
                 if (string.IsNullOrEmpty(connectionName))
                 {
-                    connSetting = connStrs[0];
+                    connSetting = connStrs.Cast<ConnectionStringSettings>().FirstOrDefault(s => s.ElementInformation.IsPresent);
                 }
                 else
                 {

@@ -270,7 +270,7 @@ namespace OpenApi.Data
       }
       parameter.Value = value;
       int size = 0;
-      if (value.GetType().Name.Equals("String"))
+      if (value is string)
       {
         size = ((string)value).Length > 3000 ? 6000 : 0;
       }
@@ -482,7 +482,7 @@ namespace OpenApi.Data
           {
             if (o.GetType().Name != typeof(T).Name)
             {
-              value = (T)Convert.ChangeType(o, typeof(T));
+              value = (T)Convert.ChangeType(o, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
             }
             else
             {
@@ -620,9 +620,9 @@ namespace OpenApi.Data
       }
       finally
       {
-        Close();
         _TransactionCommand = null;
         TranscationRunning = false;
+        Close();
       }
     }
     /// <summary>
@@ -637,9 +637,15 @@ namespace OpenApi.Data
       using (DbCommand cmd = _CreateCommand(storedProc, CommandType.StoredProcedure, parameters))
       {
         Open();
-        cmd.ExecuteNonQuery();
-        lParam = cmd.Parameters;
-        Close();
+        try
+        {
+          cmd.ExecuteNonQuery();
+          lParam = cmd.Parameters;
+        }
+        finally
+        {
+          Close();
+        }
       }
       return lParam;
     }

@@ -84,25 +84,27 @@ namespace OpenApi.Data
         {
             // Reads the raw property value, serializes it, then converts it to the declared column
             // type; any value that fails conversion or equals NullValue becomes DBNull.
-            object result = Property.GetValue(instance, null);
-            result = LYHelper.JsonSerializer(result, false);
+            object data = Property.GetValue(instance, null);
+            object result = LYHelper.JsonSerializer(data, false);
             Type type = Type;
-            // Collections and arrays are flattened to one string of the form "[a,b,c]", so the
-            // column type is treated as string from here on.
+            // Collections and arrays are flattened to one string of the form "[a,b,c]" (null to
+            // "[]"), so the column type is treated as string from here on.
             if (type.IsGenericType || type.IsArray)
             {
                 type = typeof(string);
                 List<string> array = new List<string>();
-                foreach (var value in (dynamic)result)
+                foreach (object value in (dynamic)data ?? new object[0])
                 {
                     array.Add(value.ToValueString());
                 }
                 result = string.Format("[{0}]", array.Join(","));
             }
-            // DateTime values are converted to string rather than passed as DateTime.
+            // DateTime values are converted to string rather than passed as DateTime, so NullValue
+            // is compared with the DateTime itself.
             if (type.Name == "DateTime")
             {
                 type = typeof(string);
+                result = Equals(data, NullValue) ? null : result;
             }
             try
             {

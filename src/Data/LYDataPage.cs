@@ -183,12 +183,13 @@ namespace OpenApi.Data
         if (!string.IsNullOrEmpty(Sort))
         {
           Regex reg1 = new Regex("partition by .+?order by [^)]", RegexOptions.IgnoreCase);
-          Match m = reg1.Match(command);
+          MatchCollection m = reg1.Matches(command);
           command = reg1.Replace(command, "{partition}");
           Regex reg = new Regex("order by [^)]+", RegexOptions.IgnoreCase);
           command = reg.Replace(command, string.Empty);
           command = string.Format("{0} order by {1}", command, Sort);
-          command = command.Replace("{partition}", m.Value);
+          int i = 0;
+          command = Regex.Replace(command, @"\{partition\}", partition => m[i++].Value);
         }
         return command;
       }

@@ -144,9 +144,9 @@ namespace SqliteEngine
                 // Jet and ACE have Now() and the others GetDate(); SQLite refuses the one the engine lacks.
                 parts[i] = Regex.Replace(parts[i], _Connection.Jet ? @"\bnow\s*\(\s*\)" : @"\bgetdate\s*\(\s*\)",
                     "datetime('now','localtime')", RegexOptions.IgnoreCase);
-                // Access writes a date as #value#, in the format DateTime.ToString gives it.
+                // Access writes a date as #value#, which Jet reads month first, whatever the machine's culture.
                 parts[i] = _DateLiteral.Replace(parts[i], m => string.Format("'{0:yyyy-MM-dd HH:mm:ss}'",
-                    DateTime.Parse(m.Groups[1].Value, CultureInfo.CurrentCulture)));
+                    DateTime.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)));
             }
             return string.Concat(parts);
         }

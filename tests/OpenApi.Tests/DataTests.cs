@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using OpenApi.Data;
 using OpenApi.IO;
@@ -35,8 +36,23 @@ namespace OpenApi.Tests
         public int Level { get; set; }
     }
 
+    /// <summary>Used only without a database: a list, and a date left at its null value.</summary>
+    public class Team : ILYDataEntity
+    {
+        [LYDataField]
+        public List<int> Grades { get; set; }
+        [LYDataField]
+        public DateTime Founded { get; set; }
+    }
+
     public class DataTests
     {
+        static ConnectionState State(ILYDB db)
+        {
+            FieldInfo connection = typeof(LYConnection).GetField("_Connection", BindingFlags.NonPublic | BindingFlags.Instance);
+            return ((DbConnection)connection.GetValue(db.Connection)).State;
+        }
+
         static string Encrypt(string text)
         {
             byte[] data = new LYAes().Encrypt(Encoding.UTF8.GetBytes(text), Encoding.UTF8.GetBytes(LYCrypto.Key));
@@ -77,6 +93,8 @@ namespace OpenApi.Tests
                 Assert.Equal(MariaDb.Get("DATABASE"), db.Scalar("select database()"));
             }
             Assert.Throws<LYDBException>(() => new LYConnection("missing"));
+            // An empty name takes the application's first connection string, not machine.config's.
+            Assert.Equal("oracle", new LYConnection(string.Empty).Name);
         }
 
         [Fact]
@@ -109,6 +127,9 @@ namespace OpenApi.Tests
             Assert.True(db.Exists("select * from ly_plain where NAME='b'"));
             Assert.False(db.Exists("select * from ly_plain where NAME='c'"));
             Assert.Equal(new[] { "a", "b" }, db.Distinct("ly_plain", "NAME").Rows.Cast<DataRow>().Select(r => (string)r[0]));
+            Assert.Equal(3, db.Scalar<int?>("select count(*) from ly_plain"));
+            Assert.Equal(1, db.Execute("update ly_plain set NAME=@name where ID=3", new[] { db.CreateParameter("name", null) }));
+            Assert.Equal(1, db.Scalar<int>("select count(*) from ly_plain where NAME is null"));
 
             db.TryExecute("drop procedure ly_double");
             db.Execute("create procedure ly_double(in x int, out y int) set y = x * 2");
@@ -116,6 +137,8 @@ namespace OpenApi.Tests
             output.Direction = ParameterDirection.Output;
             DbParameterCollection result = db.ExecuteProc("ly_double", new[] { db.CreateParameter("x", 21), output });
             Assert.Equal(42, Convert.ToInt32(result["y"].Value));
+            Assert.ThrowsAny<Exception>(() => db.ExecuteProc("ly_missing", null));
+            Assert.Equal(ConnectionState.Closed, State(db));
             db.Execute("drop procedure ly_double");
             db.DropTable("ly_plain");
         }
@@ -130,6 +153,7 @@ namespace OpenApi.Tests
             Assert.Equal(1, db.Scalar<int>("select count(*) from ly_person"));
             db.EndTransaction();
             Assert.False(db.TranscationRunning);
+            Assert.Equal(ConnectionState.Closed, State(db));
 
             LYDBContext context = new LYDBContext(db);
             context.CreateEntity(new Person { Name = "b" }).Insert();
@@ -240,6 +264,14 @@ namespace OpenApi.Tests
             Assert.Equal(4, page.RecordCount);
             Assert.Equal(2, page.TotalPage);
             Assert.Equal(new[] { "P1", "P2", "P3", "P4" }, page.Distinct("NAME"));
+            LYDataPage ranks = new LYDataPage(db, "select NAME, row_number() over (partition by BIRTHDAY order by ID) A, "
+                + "row_number() over (partition by BIRTHDAY order by NAME desc) B from ly_person");
+            ranks.Sort = "NAME";
+            using (LYDataReader reader = ranks.OpenRead())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal(5, reader.ReadField<int>("B"));
+            }
             people.DropTable();
         }
 
@@ -262,6 +294,9 @@ namespace OpenApi.Tests
             string json = staff.AttributeField.DisplayFields[0].CreateJson();
             Assert.Contains("\"caption\":\"姓名\"", json);
             Assert.Contains("\"dataType\":\"String\"", json);
+            LYDataEntity<Team> team = new LYDataEntity<Team>();
+            team.Entity.Grades = new List<int> { 1, 2 };
+            Assert.Contains("\"Grades\":\"[1,2]\",\"Founded\":null", team.JsonSerializer());
         }
 
         [Fact]

@@ -159,6 +159,8 @@ namespace OpenApi.Tests
             DateTime sold = new DateTime(2020, 5, 6, 7, 8, 9);
             Assert.Equal(1, db.Insert(string.Format("insert into GOODS (Name, Sold) values ('a', {0})", db.DateTimeToString(sold))));
             Assert.Equal(sold, db.Scalar<DateTime>("select Sold from GOODS where ID=1"));
+            Culture.Run("en-GB", () => db.Execute(string.Format("update GOODS set Sold={0} where ID=1", db.DateTimeToString(sold.AddDays(1)))));
+            Assert.Equal(sold.AddDays(1), db.Scalar<DateTime>("select Sold from GOODS where ID=1"));
             LYDataEntity<AccessGoods> entity = new LYDataEntity<AccessGoods>(db);
             Assert.Equal(2, entity.Insert(new AccessGoods { Name = "b", Sold = sold }));
             Assert.Equal(3, entity.Insert(new AccessGoods { Name = "c", Sold = sold }));
