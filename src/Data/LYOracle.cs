@@ -312,11 +312,8 @@ namespace OpenApi.Data
         /// <param name="callback">注册成功后，当注册的语句与SQL语句匹配时执行的回调函数</param>
         public void RegistNotification(string command, OnChangeEventHandler callback)
         {
-            // Uses port 49500, then clears the fields, so this overload can be called again;
-            // UnregistNotification then has nothing to remove.
+            // Uses port 49500; UnregistNotification removes the registration.
             RegistNotification(49500, command, callback);
-            _Connection = null;
-            _Notice = null;
         }
 
         /// <summary>
@@ -326,9 +323,17 @@ namespace OpenApi.Data
         {
             if (_Notice != null)
             {
-                // Needs the connection that registered the notification; nothing is removed if the
-                // fields were cleared. Clearing them lets a new notification be registered.
-                _Notice.RemoveRegistration(_Connection);
+                // Needs the connection that registered the notification, open while the registration
+                // is removed. Clearing the fields lets a new notification be registered.
+                _Connection.Open();
+                try
+                {
+                    _Notice.RemoveRegistration(_Connection);
+                }
+                finally
+                {
+                    _Connection.Close();
+                }
                 _Notice = null;
                 _Connection = null;
             }

@@ -320,7 +320,7 @@ namespace OpenApi.Data
                 List<string> data = new List<string>();
                 foreach (var field in fields)
                 {
-                    // A null property value throws here.
+                    // A null property value comes back as DBNull and is written as an empty string.
                     data.Add(_CellText(field.GetValue(entity)));
                 }
                 AppendCTLData(data.ToArray());
@@ -436,10 +436,10 @@ namespace OpenApi.Data
             {
                 parameters.Add(string.Format("errors={0}", errors));
             }
-            LYShell.Run("Sqlldr.exe", parameters.Join(" "));
-            // Any bad file counts as a failure; a bad file left by an earlier run also causes this
-            // exception.
-            if (File.Exists(badFile))
+            // A bad file left by an earlier run is removed, so only this run's rejected rows count.
+            File.Delete(badFile);
+            // A failed run (exit code other than 0) or any bad file counts as a failure.
+            if (LYShell.Run("Sqlldr.exe", parameters.Join(" ")) != 0 || File.Exists(badFile))
             {
                 throw new LYDBException("入库完成，但有出现错误！");
             }

@@ -80,12 +80,12 @@ namespace OpenApi.Data
             List<string> xml = new List<string>();
             xml.Add("<sql>");
             xml.Add(string.Format("<user>{0}</user>", this.DbUser));
-            xml.Add(string.Format("<command>{0}</command>", this.Command));
+            xml.Add(string.Format("<command>{0}</command>", System.Security.SecurityElement.Escape(this.Command)));
             xml.Add("<parameters>");
             if (this.Parameters != null)
             {
                 foreach (DbParameter p in this.Parameters)
-                    xml.Add(string.Format("<parameter name=\"{0}\" value=\"{1}\" />", p.ParameterName, p.Value.ToString()));
+                    xml.Add(string.Format("<parameter name=\"{0}\" value=\"{1}\" />", p.ParameterName, System.Security.SecurityElement.Escape(Convert.ToString(p.Value))));
             }
             xml.Add("</parameters>");
             xml.Add("</sql>");
@@ -102,7 +102,7 @@ namespace OpenApi.Data
             {
                 xml.Add("<parameters>");
                 foreach (DbParameter p in this.Parameters)
-                    xml.Add(string.Format("<parameter name=\"{0}\" value=\"{1}\" />", p.ParameterName, p.Value.ToString()));
+                    xml.Add(string.Format("<parameter name=\"{0}\" value=\"{1}\" />", p.ParameterName, System.Security.SecurityElement.Escape(Convert.ToString(p.Value))));
                 xml.Add("</parameters>");
             }
             return LYCollectionExtension.Join<string>(xml);

@@ -12,13 +12,17 @@ namespace OpenApi.Shell
         /// </summary>
         /// <param name="fileName">程序文件名</param>
         /// <param name="arguments">命令行参数</param>
-        public static void Run(string fileName, string arguments)
+        /// <returns>程序的退出码</returns>
+        public static int Run(string fileName, string arguments)
         {
             ProcessStartInfo startInfo = new ProcessStartInfo(fileName, arguments);
             startInfo.UseShellExecute = false;
             startInfo.CreateNoWindow = true;
             using (Process process = Process.Start(startInfo))
+            {
                 process.WaitForExit();
+                return process.ExitCode;
+            }
         }
     }
 }

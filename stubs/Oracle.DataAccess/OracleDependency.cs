@@ -3,6 +3,7 @@
 // OnChange for each registration whose query reads the written table.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Threading;
 using System.Text.RegularExpressions;
 
@@ -92,8 +93,15 @@ namespace Oracle.DataAccess.Client
 
         public event OnChangeEventHandler OnChange;
 
+        /// <summary>
+        /// 如ODP.NET，取消登记要用已打开的连接
+        /// </summary>
         public void RemoveRegistration(OracleConnection connection)
         {
+            if (connection == null || connection.State != ConnectionState.Open)
+            {
+                throw new InvalidOperationException("Connection must be open for this operation");
+            }
             lock (_Registered)
             {
                 _Registered.Remove(this);

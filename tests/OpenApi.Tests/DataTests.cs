@@ -93,6 +93,11 @@ namespace OpenApi.Tests
             Assert.True(log.Success);
             Assert.Equal(1, log.ResultCount);
             Assert.Equal("insert into ly_plain (NAME) values ('b')", log.Command);
+            DbParameter none = db.CreateParameter("name", "b");
+            none.Value = null;
+            db.Execute("update ly_plain set NAME=@name where ID<0", new[] { none });
+            Assert.Contains("<command>update ly_plain set NAME=@name where ID&lt;0</command><parameters><parameter name=\"name\" value=\"\" />", log.ToXml());
+            Assert.Equal("<parameters><parameter name=\"name\" value=\"\" /></parameters>", log.CreateParametersXml());
             Assert.False(db.TryExecute("insert into ly_missing values (1)"));
             Assert.False(log.Success);
 

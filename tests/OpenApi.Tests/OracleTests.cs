@@ -204,6 +204,13 @@ namespace OpenApi.Tests
             Assert.Equal("7,\"too long\"", File.ReadAllText(Path.Combine(dir, "rows.ctl.bad")).Trim());
             Assert.Equal(6, db.Scalar<int>("select count(*) from T_ORA_LOAD"));
             Assert.Equal("g\"h", db.Scalar<string>("select NAME from T_ORA_LOAD where ID = 6"));
+            ctl = new LYOracleCTL(Path.Combine(dir, "rows.ctl"), string.Empty);
+            ctl.CreateCTL(new List<OraLoad> { new OraLoad { ID = 8, Name = "h", Born = born } });
+            ctl.Execute(userid, dir, 10);
+            Assert.Equal("h", db.Scalar<string>("select NAME from T_ORA_LOAD where ID = 8"));
+            ctl = new LYOracleCTL(Path.Combine(dir, "insert.ctl"), table.Name) { LoadMethod = LYOracleCTLMethod.Insert };
+            ctl.CreateCTL(data);
+            Assert.Throws<LYDBException>(() => ctl.Execute(userid));
             db.DropTable(table.Name);
             Directory.Delete(dir, true);
         }
@@ -237,6 +244,11 @@ namespace OpenApi.Tests
             db.Execute("delete from T_ORA_NOTICE where ID = 3");
             Assert.True(notified.Wait(10000));
             db.UnregistNotification();
+            notified.Reset();
+            db.RegistNotification("select ID from T_ORA_NOTICE", callback);
+            db.UnregistNotification();
+            db.Execute("insert into T_ORA_NOTICE (ID) values (4)");
+            Assert.False(notified.Wait(500));
             db.DropTable("T_ORA_NOTICE");
         }
 
