@@ -87,9 +87,10 @@ namespace OpenApi.Data
             object data = Property.GetValue(instance, null);
             object result = LYHelper.JsonSerializer(data, false);
             Type type = Type;
-            // Collections and arrays are flattened to one string of the form "[a,b,c]" (null to
-            // "[]"), so the column type is treated as string from here on.
-            if (type.IsGenericType || type.IsArray)
+            Type underlying = Nullable.GetUnderlyingType(type);
+            // Collections and arrays (a nullable value is neither) are flattened to one string of
+            // the form "[a,b,c]" (null to "[]"), so the column type is treated as string from here on.
+            if ((type.IsGenericType && underlying == null) || type.IsArray)
             {
                 type = typeof(string);
                 List<string> array = new List<string>();
@@ -99,9 +100,9 @@ namespace OpenApi.Data
                 }
                 result = string.Format("[{0}]", array.Join(","));
             }
-            // DateTime values are converted to string rather than passed as DateTime, so NullValue
-            // is compared with the DateTime itself.
-            if (type.Name == "DateTime")
+            // DateTime values, nullable or not, are converted to string rather than passed as
+            // DateTime, so NullValue is compared with the DateTime itself.
+            if ((underlying ?? type).Name == "DateTime")
             {
                 type = typeof(string);
                 result = Equals(data, NullValue) ? null : result;

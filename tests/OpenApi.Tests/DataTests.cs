@@ -36,13 +36,17 @@ namespace OpenApi.Tests
         public int Level { get; set; }
     }
 
-    /// <summary>Used only without a database: a list, and a date left at its null value.</summary>
+    /// <summary>Used only without a database: a list, a date left at its null value, and nullable values.</summary>
     public class Team : ILYDataEntity
     {
         [LYDataField]
         public List<int> Grades { get; set; }
         [LYDataField]
         public DateTime Founded { get; set; }
+        [LYDataField]
+        public int? Size { get; set; }
+        [LYDataField]
+        public DateTime? Closed { get; set; }
     }
 
     public class DataTests
@@ -301,7 +305,9 @@ namespace OpenApi.Tests
             Assert.Contains("\"dataType\":\"String\"", json);
             LYDataEntity<Team> team = new LYDataEntity<Team>();
             team.Entity.Grades = new List<int> { 1, 2 };
-            Assert.Contains("\"Grades\":\"[1,2]\",\"Founded\":null", team.JsonSerializer());
+            team.Entity.Size = 5;
+            team.Entity.Closed = new DateTime(2020, 1, 2);
+            Assert.Contains("\"Grades\":\"[1,2]\",\"Founded\":null,\"Size\":5,\"Closed\":\"", team.JsonSerializer());
         }
 
         [Fact]
