@@ -1,0 +1,4 @@
+namespace OpenApi.IO.Modem
+{
+    public delegate void LYModemDataReceivedEventHandler(LYModemBase modem, LYModemDataReceivedEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace OpenApi.IO.Modem
+{
+    public enum LYModemState
+    {
+        Opened,
+        Dialing,
+        Closed,
+        HandUp
+    }
+}

@@ -1,0 +1,8 @@
+namespace OpenApi.Imaging
+{
+    public enum LYBlendMode
+    {
+        Solid,
+        Linear
+    }
+}

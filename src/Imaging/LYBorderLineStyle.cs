@@ -1,0 +1,9 @@
+namespace OpenApi.Imaging
+{
+    public enum LYBorderLineStyle
+    {
+        None,
+        Single,
+        Double
+    }
+}

@@ -1,0 +1,9 @@
+namespace OpenApi.Imaging
+{
+    public enum LYFillMode
+    {
+        Solid,
+        Linear,
+        Strip
+    }
+}

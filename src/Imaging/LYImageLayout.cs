@@ -1,0 +1,11 @@
+namespace OpenApi.Imaging
+{
+    public enum LYImageLayout
+    {
+        None,
+        Tile,
+        Center,
+        Stretch,
+        Zoom
+    }
+}

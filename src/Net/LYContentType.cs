@@ -1,0 +1,8 @@
+namespace OpenApi.Net
+{
+    public enum LYContentType
+    {
+        Json,
+        Xml
+    }
+}

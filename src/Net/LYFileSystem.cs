@@ -1,0 +1,9 @@
+namespace OpenApi.Net
+{
+    public enum LYFileSystem
+    {
+        Unknown,
+        Windows,
+        Unix
+    }
+}

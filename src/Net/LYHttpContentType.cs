@@ -1,0 +1,11 @@
+namespace OpenApi.Net
+{
+    public enum LYHttpContentType
+    {
+        Form,
+        MultiForm,
+        Xml,
+        Html,
+        Json
+    }
+}

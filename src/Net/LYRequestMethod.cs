@@ -1,0 +1,10 @@
+namespace OpenApi.Net
+{
+    public enum LYRequestMethod
+    {
+        Get,
+        Post,
+        Put,
+        Delete
+    }
+}

@@ -1,0 +1,8 @@
+namespace OpenApi.Net
+{
+    public enum LYSmsSendMode
+    {
+        Sms10001 = 10001,
+        Sms106 = 106
+    }
+}

@@ -1,0 +1,9 @@
+namespace OpenApi.Net
+{
+    public enum LYTCPSender
+    {
+        Server,
+        Client,
+        Exception
+    }
+}

@@ -1,0 +1,9 @@
+namespace OpenApi.Net
+{
+    public enum LYTelnetCommandMethod
+    {
+        IS,
+        SEND,
+        INFO
+    }
+}

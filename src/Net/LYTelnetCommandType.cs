@@ -1,0 +1,10 @@
+namespace OpenApi.Net
+{
+    public enum LYTelnetCommandType
+    {
+        VAR,
+        VALUE,
+        ESC,
+        USERVAR
+    }
+}

@@ -1,0 +1,8 @@
+namespace OpenApi.Security
+{
+    public enum LYPlayfairMode
+    {
+        Row,
+        Column
+    }
+}

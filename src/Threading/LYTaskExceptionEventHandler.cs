@@ -1,0 +1,4 @@
+namespace OpenApi.Threading
+{
+    public delegate void LYTaskExceptionEventHandler(LYTask sender, LYTaskExceptionEventArgs e);
+}
