@@ -88,10 +88,10 @@ namespace OpenApi
             parameter.ResultTypeName = string.Empty;
             var results = _Compiler(parameter, source);
 
-            var type = results.CompiledAssembly.CreateInstance((parameter.ClassNamespaces + "." + parameter.ClassName).TrimStart('.'));
+            var instance = results.CompiledAssembly.CreateInstance((parameter.ClassNamespaces + "." + parameter.ClassName).TrimStart('.'));
             // args must match the generated parameter list in count and type; the method is looked
             // up by name only.
-            return (T)type.GetType().GetMethod(parameter.MethodName).Invoke(type, args);
+            return (T)instance.GetType().GetMethod(parameter.MethodName).Invoke(instance, args);
         }
 
         /// <summary>
@@ -107,8 +107,8 @@ namespace OpenApi
             source = _GenerateCode(parameter, source);
             var results = _Compiler(parameter, source);
 
-            var type = results.CompiledAssembly.CreateInstance((parameter.ClassNamespaces + "." + parameter.ClassName).TrimStart('.'));
-            type.GetType().GetMethod(parameter.MethodName).Invoke(type, args);
+            var instance = results.CompiledAssembly.CreateInstance((parameter.ClassNamespaces + "." + parameter.ClassName).TrimStart('.'));
+            instance.GetType().GetMethod(parameter.MethodName).Invoke(instance, args);
         }
     }
 
