@@ -234,9 +234,9 @@ namespace OpenApi
 
         private static string _CreateEntityJsonMessage(object instance)
         {
-            Type fieldType = instance.GetType();
+            Type instanceType = instance.GetType();
             List<Data.LYDataFieldAttribute> attributes = new List<Data.LYDataFieldAttribute>();
-            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(fieldType, attributes);
+            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(instanceType, attributes);
             List<string> json = new List<string>();
             attributes.ForEach((field) => { 
                 string propertyName = field.Property.Name;
@@ -336,9 +336,9 @@ namespace OpenApi
         private static string _CreateEntityXmlMessage(object instance)
         {
             List<string> xml = new List<string>();
-            Type fieldType = instance.GetType();
+            Type instanceType = instance.GetType();
             List<Data.LYDataFieldAttribute> attributes = new List<Data.LYDataFieldAttribute>();
-            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(fieldType, attributes);
+            LYAttributeDictionary.Get<Data.LYDataFieldAttribute>(instanceType, attributes);
             attributes.ForEach((field) =>
             {
                 string propertyName = field.Property.Name;
