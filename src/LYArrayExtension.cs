@@ -32,14 +32,14 @@ namespace OpenApi
         public static string Join<T>(this T[] a, string seperator) { return Join<T>(a, seperator, string.Empty); }
         public static string Join<T>(this T[] a) { return Join<T>(a, string.Empty, string.Empty); }
         public static T Last<T>(this T[] array) { return array[array.Length - 1]; }
-        public static T[] Union<T>(this T[] a1, params T[][] arrays)
+        public static T[] Union<T>(this T[] array, params T[][] arrays)
         {
             // With nothing to add, the same array instance comes back. Otherwise the result is a
-            // new array and the caller's a1 is left unchanged.
+            // new array and the caller's array is left unchanged.
             if (arrays == null || arrays.Length == 0)
-                return a1;
+                return array;
 
-            var capacity = a1.Length;
+            var capacity = array.Length;
             for (var i = 0; i < arrays.Length; ++i)
             {
                 if (arrays[i] == null || arrays[i].Length == 0)
@@ -49,11 +49,11 @@ namespace OpenApi
 
                 // Grows the result once per non-empty array and copies that array into the tail
                 // just added.
-                Array.Resize<T>(ref a1, capacity);
+                Array.Resize<T>(ref array, capacity);
 
-                arrays[i].CopyTo(a1, capacity - arrays[i].Length);
+                arrays[i].CopyTo(array, capacity - arrays[i].Length);
             }
-            return a1;
+            return array;
         }
 
         public static List<T> ToList<T>(this T[] array)
