@@ -17,20 +17,20 @@ namespace OpenApi
         /// for either acts as empty. Example: {1, 2} with "," and "'" gives "'1','2'". A null
         /// element throws because ToString is called on it.
         /// </summary>
-        public static string Join<T>(this T[] a, string seperator, string enclosed)
+        public static string Join<T>(this T[] array, string seperator, string enclosed)
         {
             if (seperator == null)
                 seperator = string.Empty;
             if (enclosed == null)
                 enclosed = string.Empty;
             StringBuilder result = new StringBuilder();
-            for (int i = 0; i < a.Length; ++i)
+            for (int i = 0; i < array.Length; ++i)
                 result.Append(string.Format("{0}{1}{2}{1}",
-                    i == 0 ? string.Empty : seperator, enclosed, a[i].ToString()));
+                    i == 0 ? string.Empty : seperator, enclosed, array[i].ToString()));
             return result.ToString();
         }
-        public static string Join<T>(this T[] a, string seperator) { return Join<T>(a, seperator, string.Empty); }
-        public static string Join<T>(this T[] a) { return Join<T>(a, string.Empty, string.Empty); }
+        public static string Join<T>(this T[] array, string seperator) { return Join<T>(array, seperator, string.Empty); }
+        public static string Join<T>(this T[] array) { return Join<T>(array, string.Empty, string.Empty); }
         public static T Last<T>(this T[] array) { return array[array.Length - 1]; }
         public static T[] Union<T>(this T[] array, params T[][] arrays)
         {
