@@ -64,11 +64,11 @@ namespace OpenApi
             return result;
         }
 
-        public static ObservableCollection<T> ToObservalbeCollection<T>(this List<T> array)
+        public static ObservableCollection<T> ToObservableCollection<T>(this List<T> list)
         {
             ObservableCollection<T> results = new ObservableCollection<T>();
 
-            array.ForEach(a =>
+            list.ForEach(a =>
             {
                 results.Add(a);
             });
