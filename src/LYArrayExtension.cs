@@ -238,7 +238,7 @@ namespace OpenApi
                     case LYConvertType.IP:
                         // IPAddress accepts 4 bytes for IPv4 or 16 bytes for IPv6.
                         result = new System.Net.IPAddress(buffer).ToString();
-                        isDone = true; ;
+                        isDone = true;
                         break;
                 }
             }
