@@ -103,13 +103,13 @@ namespace OpenApi
         {
             // Looks up by display text. If there is no match, it falls back to the given enum
             // value.
-            LYEnum lvEnum = LYEnum.GetAttribute<T>(value);
-            if (lvEnum == null || string.IsNullOrEmpty(lvEnum.Name))
+            LYEnum lyEnum = LYEnum.GetAttribute<T>(value);
+            if (lyEnum == null || string.IsNullOrEmpty(lyEnum.Name))
             {
-                lvEnum = LYEnum.GetAttribute<T>(enumValue);
+                lyEnum = LYEnum.GetAttribute<T>(enumValue);
             }
 
-            return lvEnum;
+            return lyEnum;
         }
 
         public static LYEnum ToLYEnum<T>(this string value) where T : struct
@@ -119,13 +119,13 @@ namespace OpenApi
 
         public static LYEnum ToLYEnum<T>(this int value, T enumValue) where T : struct
         {
-            LYEnum lvEnum = LYEnum.GetAttribute<T>(value);
-            if (lvEnum == null || string.IsNullOrEmpty(lvEnum.Name))
+            LYEnum lyEnum = LYEnum.GetAttribute<T>(value);
+            if (lyEnum == null || string.IsNullOrEmpty(lyEnum.Name))
             {
-                lvEnum = LYEnum.GetAttribute<T>(enumValue);
+                lyEnum = LYEnum.GetAttribute<T>(enumValue);
             }
 
-            return lvEnum;
+            return lyEnum;
         }
 
         public static LYEnum ToLYEnum<T>(this int value) where T : struct
