@@ -74,7 +74,7 @@ namespace OpenApi
         public static double CMToInch(double cm) { return Math.Round(cm * 0.3937, 2); }
         public static double CMToPixel(double cm, float dpi) { return InchToPixel(CMToInch(cm), dpi); }
 
-        public static double PixelToInch(int pixel, float dpi) { return Math.Round((double)pixel / (double)dpi, 2); }
+        public static double PixelToInch(int pixel, float dpi) { return Math.Round((double)pixel / dpi, 2); }
         public static double InchToCM(double inch) { return Math.Round(inch * 2.54, 2); }
         public static double PixelToCM(int pixel, float dpi) { return InchToCM(PixelToInch(pixel, dpi)); }
 
