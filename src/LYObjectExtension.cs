@@ -102,8 +102,7 @@ namespace OpenApi
                 // gives, is kept as it is, so it is not quoted or escaped twice.
                 return value;
             }
-            value = string.Format("\"{0}\"", value.WebEscape());
-            return value;
+            return string.Format("\"{0}\"", value.WebEscape());
         }
         /// <summary>
         /// 获取日期类型表达式。
