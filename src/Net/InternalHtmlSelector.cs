@@ -1,6 +1,6 @@
 namespace OpenApi.Net
 {
-    internal class InternalHtmlSelectorAttribute
+    internal class InternalHtmlSelector
     {
         public string Id
         {
