@@ -35,61 +35,61 @@ namespace OpenApi.Net
 
         public LYFtpFileInfoCollection FilterFiles()
         {
-            LYFtpFileInfoCollection file = new LYFtpFileInfoCollection();
-            this.ForEach(delegate(LYFtpFileInfo files)
+            LYFtpFileInfoCollection files = new LYFtpFileInfoCollection();
+            this.ForEach(delegate(LYFtpFileInfo file)
             {
-                if (!files.IsFolder)
+                if (!file.IsFolder)
                 {
-                   file.Add(files);
+                   files.Add(file);
                 }
             });
 
-            return file;
+            return files;
         }
 
         public LYFtpFileInfoCollection Filter( string filePattern )
         {
-            LYFtpFileInfoCollection file = new LYFtpFileInfoCollection();
-            this.ForEach(delegate(LYFtpFileInfo files)
+            LYFtpFileInfoCollection files = new LYFtpFileInfoCollection();
+            this.ForEach(delegate(LYFtpFileInfo file)
             {
-                if (files.Name.Match(filePattern) != string.Empty )
+                if (file.Name.Match(filePattern) != string.Empty )
                 {
-                   file.Add(files);
+                   files.Add(file);
                 }
             });
 
-            return file;
+            return files;
         }
 
         public LYFtpFileInfoCollection Filter(DateTime startTime)
         {
-            LYFtpFileInfoCollection file = new LYFtpFileInfoCollection();
-            this.ForEach(delegate(LYFtpFileInfo files)
+            LYFtpFileInfoCollection files = new LYFtpFileInfoCollection();
+            this.ForEach(delegate(LYFtpFileInfo file)
             {
-                if (files.CreateDate.CompareTo(startTime) > 0)
+                if (file.CreateDate.CompareTo(startTime) > 0)
                 {
-                    file.Add( files );
+                    files.Add( file );
                 }
             });
 
-            return file;
+            return files;
         }
 
         public LYFtpFileInfoCollection Filter(string filePattern, DateTime startTime)
         {
-            LYFtpFileInfoCollection file = new LYFtpFileInfoCollection();
-            this.ForEach(delegate(LYFtpFileInfo files)
+            LYFtpFileInfoCollection files = new LYFtpFileInfoCollection();
+            this.ForEach(delegate(LYFtpFileInfo file)
             {
-                if ( string.IsNullOrEmpty( filePattern ) || files.Name.Match(filePattern) != string.Empty)
+                if ( string.IsNullOrEmpty( filePattern ) || file.Name.Match(filePattern) != string.Empty)
                 {
-                    if (files.CreateDate.CompareTo(startTime) > 0)
+                    if (file.CreateDate.CompareTo(startTime) > 0)
                     {
-                        file.Add(files);
+                        files.Add(file);
                     }
                 }
             });
 
-            return file;
+            return files;
         }
 
 
