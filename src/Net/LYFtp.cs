@@ -119,7 +119,7 @@ namespace OpenApi.Net
 
             byte[] buffer = new byte[0];
 
-            using (Stream stream = (request.GetResponse() as FtpWebResponse).GetResponseStream())
+            using (Stream stream = request.GetResponse().GetResponseStream())
             {
                 stream.ReadTimeout = 3600000;
 
@@ -271,7 +271,7 @@ namespace OpenApi.Net
             FtpWebRequest request = this._Connect(fileName);
             request.Method = WebRequestMethods.Ftp.DeleteFile;
 
-            using (Stream stream = (request.GetResponse() as FtpWebResponse).GetResponseStream())
+            using (Stream stream = request.GetResponse().GetResponseStream())
             {
                 stream.ReadAll();
             }
