@@ -117,17 +117,13 @@ namespace OpenApi.Net
             FtpWebRequest request = this._Connect( fileName );
             request.Method = WebRequestMethods.Ftp.DownloadFile;
 
-            byte[] buffer = new byte[0];
-
             using (Stream stream = request.GetResponse().GetResponseStream())
             {
                 stream.ReadTimeout = 3600000;
 
                 // 读取文件
-                buffer = stream.ReadAll( this.DownloadProcess, size );
+                return stream.ReadAll( this.DownloadProcess, size );
             }
-
-            return buffer;
         }
 
         public LYFtpFileInfoCollection ListFilesAndDirectories(string path)
