@@ -8,7 +8,7 @@ namespace OpenApi.Net
     /// </summary>
     public class LYFtpFileInfoCollection : List<LYFtpFileInfo>
     {
-        public new LYFtpFileInfo this[string fileName]
+        public LYFtpFileInfo this[string fileName]
         {
             get
             {
