@@ -75,9 +75,9 @@ namespace OpenApi.API
 
             // Maps 0 to 100 onto alpha 0 to 255, so 50 gives 127. Values outside 0 to 100 wrap
             // around when cast to byte.
-            byte horacity = (byte)((opacity / 100.0f) * 255);
+            byte alpha = (byte)((opacity / 100.0f) * 255);
 
-            WindowsAPI.SetLayeredWindowAttributes(hWnd, cf, horacity, LWA.LWA_ALPHA);
+            WindowsAPI.SetLayeredWindowAttributes(hWnd, cf, alpha, LWA.LWA_ALPHA);
         }
         /// <summary>
         /// 将长路径名转换为短路径名
