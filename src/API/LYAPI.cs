@@ -276,9 +276,9 @@ namespace OpenApi.API
         public void Insert(IntPtr insertPIDL)
         {
             // The caller's PIDL is not freed. Only this object's old list is freed.
-            IntPtr oldPIDL = Combine(insertPIDL, this.PIDL);
+            IntPtr newPIDL = Combine(insertPIDL, this.PIDL);
             Marshal.FreeCoTaskMem(this.PIDL);
-            this.PIDL = oldPIDL;        
+            this.PIDL = newPIDL;        
         }
 
         /// <summary>
