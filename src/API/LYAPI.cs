@@ -377,7 +377,7 @@ namespace OpenApi.API
               uint pchEaten=0;
               uint pdwAttributes = 0;
               
-              folder.ParseDisplayName(IntPtr.Zero, IntPtr.Zero, path, out pdwAttributes, out returnValue, ref pchEaten);            
+              folder.ParseDisplayName(IntPtr.Zero, IntPtr.Zero, path, out pchEaten, out returnValue, ref pdwAttributes);            
 
             return returnValue;       
         }
