@@ -50,7 +50,7 @@ namespace OpenApi.API
             // Mouse capture must be released first, or the system move loop will not take over the
             // drag.
             WindowsAPI.ReleaseCapture();
-            WindowsAPI.SendMessage(hWnd, 0x0112, (0xF010 | HTCAPTION), 0);       
+            WindowsAPI.SendMessage(hWnd, 0x0112, ((int)SystemCommandFlags.SC_MOVE | HTCAPTION), 0);       
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace OpenApi.API
             IntPtr pidl = IntPtr.Zero;
             int hr = WindowsAPI.SHGetSpecialFolderLocation(IntPtr.Zero, csidl, ref pidl);
 
-            if (hr != 0)
+            if (hr != WindowsAPI.S_OK)
                 Marshal.ThrowExceptionForHR(hr);
 
             return pidl;        
