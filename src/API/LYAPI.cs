@@ -101,17 +101,17 @@ namespace OpenApi.API
         public static string MCISend(string mciCommand, IntPtr notifyHWnd)
         {
             string result = new string(' ', 127);
-            int i = WindowsAPI.mciSendString(mciCommand, result, result.Length, notifyHWnd);
+            int errorCode = WindowsAPI.mciSendString(mciCommand, result, result.Length, notifyHWnd);
             // A zero return means success. Any other code is converted into its message text and
             // thrown.
-            if (i == 0)
+            if (errorCode == 0)
             {
                 result = result.Replace("\0", " ").Trim();            
             }
             else
             { 
                 string error = new string(' ',100);
-                WindowsAPI.mciGetErrorString(i, error, error.Length);
+                WindowsAPI.mciGetErrorString(errorCode, error, error.Length);
                 throw new Exception(error);
             }
             return result;        
