@@ -326,10 +326,10 @@ namespace OpenApi.API
                 int lastSize = WindowsAPI.ILGetSize(last);
                 // The parent's length is the full size minus the size of the last item. Two zero
                 // bytes are then appended to end the list.
-                int s = size - lastSize;
-                returnValue = Marshal.AllocCoTaskMem(s + 2);
-                byte[] bytes = new byte[s + 2];
-                Marshal.Copy(pidl, bytes, 0, s);
+                int parentSize = size - lastSize;
+                returnValue = Marshal.AllocCoTaskMem(parentSize + 2);
+                byte[] bytes = new byte[parentSize + 2];
+                Marshal.Copy(pidl, bytes, 0, parentSize);
                 Marshal.Copy(bytes, 0, returnValue, bytes.Length);            
             }
 
