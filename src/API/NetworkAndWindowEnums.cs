@@ -77,8 +77,8 @@ namespace OpenApi.API
         /// </summary>
         TVM_FIRST = 0x1100,
         TVM_SETIMAGELIST = (TVM_FIRST + 9),
-        TVM_GETITEM =  4364,
-        TVM_SETITEM =  4365
+        TVM_GETITEM = (TVM_FIRST + 12),
+        TVM_SETITEM = (TVM_FIRST + 13)
 
     }
 
