@@ -50,7 +50,7 @@ namespace OpenApi.API
             // Mouse capture must be released first, or the system move loop will not take over the
             // drag.
             WindowsAPI.ReleaseCapture();
-            WindowsAPI.SendMessage(hWnd, 0x0112, (0xF010 | HTCAPTION), 0);       
+            WindowsAPI.SendMessage(hWnd, 0x0112, ((int)SystemCommandFlags.SC_MOVE | HTCAPTION), 0);       
         }
 
         /// <summary>
@@ -75,9 +75,9 @@ namespace OpenApi.API
 
             // Maps 0 to 100 onto alpha 0 to 255, so 50 gives 127. Values outside 0 to 100 wrap
             // around when cast to byte.
-            byte horacity = (byte)((opacity / 100.0f) * 255);
+            byte alpha = (byte)((opacity / 100.0f) * 255);
 
-            WindowsAPI.SetLayeredWindowAttributes(hWnd, cf, horacity, LWA.LWA_ALPHA);
+            WindowsAPI.SetLayeredWindowAttributes(hWnd, cf, alpha, LWA.LWA_ALPHA);
         }
         /// <summary>
         /// 将长路径名转换为短路径名
@@ -101,17 +101,17 @@ namespace OpenApi.API
         public static string MCISend(string mciCommand, IntPtr notifyHWnd)
         {
             string result = new string(' ', 127);
-            int i = WindowsAPI.mciSendString(mciCommand, result, result.Length, notifyHWnd);
+            int errorCode = WindowsAPI.mciSendString(mciCommand, result, result.Length, notifyHWnd);
             // A zero return means success. Any other code is converted into its message text and
             // thrown.
-            if (i == 0)
+            if (errorCode == 0)
             {
                 result = result.Replace("\0", " ").Trim();            
             }
             else
             { 
                 string error = new string(' ',100);
-                WindowsAPI.mciGetErrorString(i, error, error.Length);
+                WindowsAPI.mciGetErrorString(errorCode, error, error.Length);
                 throw new Exception(error);
             }
             return result;        
@@ -276,9 +276,9 @@ namespace OpenApi.API
         public void Insert(IntPtr insertPIDL)
         {
             // The caller's PIDL is not freed. Only this object's old list is freed.
-            IntPtr oldPIDL = Combine(insertPIDL, this.PIDL);
+            IntPtr newPIDL = Combine(insertPIDL, this.PIDL);
             Marshal.FreeCoTaskMem(this.PIDL);
-            this.PIDL = oldPIDL;        
+            this.PIDL = newPIDL;        
         }
 
         /// <summary>
@@ -326,10 +326,10 @@ namespace OpenApi.API
                 int lastSize = WindowsAPI.ILGetSize(last);
                 // The parent's length is the full size minus the size of the last item. Two zero
                 // bytes are then appended to end the list.
-                int s = size - lastSize;
-                returnValue = Marshal.AllocCoTaskMem(s + 2);
-                byte[] bytes = new byte[s + 2];
-                Marshal.Copy(pidl, bytes, 0, s);
+                int parentSize = size - lastSize;
+                returnValue = Marshal.AllocCoTaskMem(parentSize + 2);
+                byte[] bytes = new byte[parentSize + 2];
+                Marshal.Copy(pidl, bytes, 0, parentSize);
                 Marshal.Copy(bytes, 0, returnValue, bytes.Length);            
             }
 
@@ -345,7 +345,7 @@ namespace OpenApi.API
             IntPtr pidl = IntPtr.Zero;
             int hr = WindowsAPI.SHGetSpecialFolderLocation(IntPtr.Zero, csidl, ref pidl);
 
-            if (hr != 0)
+            if (hr != WindowsAPI.S_OK)
                 Marshal.ThrowExceptionForHR(hr);
 
             return pidl;        
@@ -377,7 +377,7 @@ namespace OpenApi.API
               uint pchEaten=0;
               uint pdwAttributes = 0;
               
-              folder.ParseDisplayName(IntPtr.Zero, IntPtr.Zero, path, out pdwAttributes, out returnValue, ref pchEaten);            
+              folder.ParseDisplayName(IntPtr.Zero, IntPtr.Zero, path, out pchEaten, out returnValue, ref pdwAttributes);            
 
             return returnValue;       
         }
