@@ -29,11 +29,11 @@ namespace OpenApi.Security
         private static Aes _CreateAes(byte[] key)
         {
             Aes aes = Aes.Create();
-            aes.Mode = (CipherMode)LYCipherMode.CBC;
-            aes.Padding = (PaddingMode)LYPaddingMode.PKCS7;
+            aes.Mode = CipherMode.CBC;
+            aes.Padding = PaddingMode.PKCS7;
             using (SHA256 sha = SHA256.Create())
                 aes.Key = sha.ComputeHash(key);
-            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            using (MD5 md5 = MD5.Create())
                 aes.IV = md5.ComputeHash(key);
             return aes;
         }
