@@ -23,9 +23,7 @@ namespace OpenApi.Security
                 desBuffer[ i ] = (Byte)( srcBuffer[ i ] ^ keyBuffer[ i % keyBuffer.Length ] );
             }
 
-            String cipher = Convert.ToBase64String( header.CreateHeader( LYSimpleType.Normal ).Union( new Byte[][] { desBuffer } ) );
-            
-            return cipher;
+            return Convert.ToBase64String( header.CreateHeader( LYSimpleType.Normal ).Union( new Byte[][] { desBuffer } ) );
         }
 
         // 加密内容
@@ -37,9 +35,7 @@ namespace OpenApi.Security
             LYAes aes = new LYAes();
             Byte[] desBuffer = aes.Encrypt( srcBuffer, keyBuffer );
             
-            string cipher = Convert.ToBase64String( header.CreateHeader( LYSimpleType.Aes ).Union( new Byte[][] { desBuffer } ) );
-            
-            return cipher;
+            return Convert.ToBase64String( header.CreateHeader( LYSimpleType.Aes ).Union( new Byte[][] { desBuffer } ) );
         }
 
         // 解密密文
@@ -97,9 +93,7 @@ namespace OpenApi.Security
             LYAes aes = new LYAes();
             Byte[] srcBuffer = aes.Decrypt( desBuffer, keyBuffer );
 
-            string source = Encoding.UTF8.GetString( srcBuffer );
-
-            return source;
+            return Encoding.UTF8.GetString( srcBuffer );
         }
 
         /// <summary>
@@ -180,9 +174,7 @@ namespace OpenApi.Security
             LYSimpleHeader simpleHeader = new LYSimpleHeader();
             simpleHeader.SetKey( bKey );
 
-            string cipher = _EncryptCore(content, simpleHeader );
-
-            return cipher;
+            return _EncryptCore(content, simpleHeader );
         }
         
         /// <summary>
@@ -261,8 +253,8 @@ namespace OpenApi.Security
             {
                 char v = content[i];
 
-                int yu  = (int)( v / length );
-                int xia = (int)( v % length );
+                int yu  = v / length;
+                int xia = v % length;
                 string mid = string.Empty;
 
                 // 高位超出码表时继续进位，DecryptCode 逐位读回
@@ -302,8 +294,7 @@ namespace OpenApi.Security
                     v = v * code.Length + code.IndexOf(parts[i][j]);
                 }
 
-                string s = new string((char)v, 1);
-                list.Add(s);
+                list.Add(new string((char)v, 1));
             }
 
             return list.Join();
@@ -321,9 +312,7 @@ namespace OpenApi.Security
             Random r1 = new _CryptoRandom();
             int keyNumber = r1.Next(length > 32 ? 32 : length) + 1;
             Random r2 = new _CryptoRandom();
-            string key = r2.NextSymbol( keyNumber );
-
-            return key;
+            return r2.NextSymbol( keyNumber );
         }
 
         // 以密码学随机数生成器为源的随机数
