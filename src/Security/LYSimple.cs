@@ -309,10 +309,10 @@ namespace OpenApi.Security
         public static string CreateKey(int length)
         {
             // 随机秘钥长度
-            Random r1 = new _CryptoRandom();
-            int keyNumber = r1.Next(length > 32 ? 32 : length) + 1;
-            Random r2 = new _CryptoRandom();
-            return r2.NextSymbol( keyNumber );
+            Random lengthRandom = new _CryptoRandom();
+            int keyNumber = lengthRandom.Next(length > 32 ? 32 : length) + 1;
+            Random keyRandom = new _CryptoRandom();
+            return keyRandom.NextSymbol( keyNumber );
         }
 
         // 以密码学随机数生成器为源的随机数
