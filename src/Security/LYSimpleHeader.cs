@@ -114,7 +114,7 @@ namespace OpenApi.Security
 
            if (this.IncludeKey)
            {
-               this.Length = (byte)(255 - encryptBuffer[3]);
+               this.Length = 255 - encryptBuffer[3];
                
                Byte[] eKey = new Byte[this.Length];
                for (int i = 0; i < this.Length; i++)
@@ -137,7 +137,7 @@ namespace OpenApi.Security
         // 创建头部数据
         public Byte[] CreateHeader(LYSimpleType simpleType)
         {
-            Byte[] buffer = new Byte[4 + this.Length];
+            Byte[] buffer = new Byte[this.HeaderLength];
             buffer[0] = this.Sign[0];
             buffer[1] = this.Sign[1];
 
@@ -146,10 +146,10 @@ namespace OpenApi.Security
                 buffer[2] = (byte)( ( 1 << 7 ) + (int)simpleType );
                 buffer[3] = (byte)(255 - this.Length);
 
-                Byte[] s = this._EncryptKey();
+                Byte[] encryptedKey = this._EncryptKey();
                 for (int i = 0; i < this.Length; i++)
                 {
-                    buffer[4 + i] = s[i];
+                    buffer[4 + i] = encryptedKey[i];
                 }
             }
             else
