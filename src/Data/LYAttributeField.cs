@@ -223,7 +223,7 @@ namespace OpenApi.Data
 
             attrs.ForEach(d => attributes.Remove(d));
             // List.Sort is not stable, so items with equal Index may change order.
-            attributes.Sort((a1, a2) => a1.Index.CompareTo(a2.Index));
+            attributes.Sort((x, y) => x.Index.CompareTo(y.Index));
         }
 
         static void _SetDataField<T>(List<T> attributes, List<LYDataFieldAttribute> fields)

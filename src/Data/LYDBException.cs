@@ -62,12 +62,12 @@ namespace OpenApi.Data
       string paraString = string.Empty;
       if (Parameters != null && Parameters.Length > 0)
       {
-        List<string> parameter = new List<string>();
-        foreach (DbParameter parameters in Parameters)
+        List<string> pairs = new List<string>();
+        foreach (DbParameter parameter in Parameters)
         {
-          parameter.Add(string.Format("{0}={1}", parameters.ParameterName, parameters.Value));
+          pairs.Add(string.Format("{0}={1}", parameter.ParameterName, parameter.Value));
         }
-        paraString = string.Format("[parameters:{0}]", parameter.Join("&"));
+        paraString = string.Format("[parameters:{0}]", pairs.Join("&"));
       }
       return string.Format("{0}{1}", Command, paraString);
     }

@@ -182,14 +182,14 @@ namespace OpenApi.Data
         }
         if (!string.IsNullOrEmpty(Sort))
         {
-          Regex reg1 = new Regex("partition by .+?order by [^)]", RegexOptions.IgnoreCase);
-          MatchCollection m = reg1.Matches(command);
-          command = reg1.Replace(command, "{partition}");
-          Regex reg = new Regex("order by [^)]+", RegexOptions.IgnoreCase);
-          command = reg.Replace(command, string.Empty);
+          Regex partitionReg = new Regex("partition by .+?order by [^)]", RegexOptions.IgnoreCase);
+          MatchCollection partitions = partitionReg.Matches(command);
+          command = partitionReg.Replace(command, "{partition}");
+          Regex orderByReg = new Regex("order by [^)]+", RegexOptions.IgnoreCase);
+          command = orderByReg.Replace(command, string.Empty);
           command = string.Format("{0} order by {1}", command, Sort);
           int i = 0;
-          command = Regex.Replace(command, @"\{partition\}", partition => m[i++].Value);
+          command = Regex.Replace(command, @"\{partition\}", partition => partitions[i++].Value);
         }
         return command;
       }
