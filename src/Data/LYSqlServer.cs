@@ -94,9 +94,9 @@ namespace OpenApi.Data
             // last identity in the session, which can come from a trigger.
             Open();
             Write(command, parameters);
-            int l = this.Scalar<int>("select @@Identity");
+            int id = this.Scalar<int>("select @@Identity");
             Close();
-            return l;
+            return id;
         }
 
         /// <summary>
