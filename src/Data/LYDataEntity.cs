@@ -791,7 +791,7 @@ namespace OpenApi.Data
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
 
             DbParameter[] parameters;
             string command = this._CreateUpdateCommand(entity, out parameters);
@@ -820,7 +820,7 @@ namespace OpenApi.Data
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
 
             //构建参数
             List<DbParameter> parameters = new List<DbParameter>();
@@ -857,7 +857,7 @@ namespace OpenApi.Data
             if (string.IsNullOrEmpty(this.TableName))
                 throw LYDBException.TableNameIsNull();
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
 
@@ -895,7 +895,7 @@ namespace OpenApi.Data
             if (string.IsNullOrEmpty(this.TableName))
                 throw LYDBException.TableNameIsNull();
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
 

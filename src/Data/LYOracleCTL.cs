@@ -186,8 +186,8 @@ namespace OpenApi.Data
              * fields terminated by ","
              * trailing nullcols
              * (
-             *  filed1,
-             *  filed2
+             *  field1,
+             *  field2
              * )
              */
             #endregion
