@@ -281,8 +281,7 @@ namespace OpenApi.Data
             Type type = Type.GetType(_Provider.ClassName);
             if (type != null)
             {
-                dynamic data = Activator.CreateInstance(type, this);
-                return (ILYDB)data;
+                return (ILYDB)Activator.CreateInstance(type, this);
             }
             return null;
         }

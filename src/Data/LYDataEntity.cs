@@ -687,7 +687,6 @@ namespace OpenApi.Data
         /// </summary>
         public LYDataPage CreatePage()
         {
-            T entity = this._CreateInstance();
             DbParameter[] parameters;
             // The page query is built from this.Entity. It is already parsed by
             // _CreateSelectCommand, so it is not parsed again here.
@@ -704,7 +703,6 @@ namespace OpenApi.Data
             if (method == null)
                 throw LYException.ArgumentNullException("method");
 
-            T entity = this._CreateInstance();
             DbParameter[] parameters;
             // A builder's command is parsed here, so it may use {field}, {table} and {sort}.
             string command = this.Parse(method.Invoke(this.DB, out parameters));

@@ -393,8 +393,7 @@ namespace OpenApi.Data
         /// </summary>
         public static List<string> ReadTNS()
         {
-            string defPath = GetTNSPath();
-            return ReadTNS(defPath);
+            return ReadTNS(GetTNSPath());
         }
         #endregion
     }
