@@ -81,7 +81,7 @@ namespace OpenApi.Data
         /// <returns></returns>
         public override int Insert(string command)
         {
-            return Insert(command, (DbParameter[])null);
+            return Insert(command, null);
         }
 
         /// <summary>
