@@ -66,9 +66,9 @@ namespace OpenApi.Data
                 // or earlier clauses would repeat.
                 ps.Clear();
 
-                var _name = string.Format("{0}_{1}", this.FieldName, v.Value);
+                var name = string.Format("{0}_{1}", this.FieldName, v.Value);
 
-                ps.Add(string.Format(" PARTITION \"{0}\"", _name));
+                ps.Add(string.Format(" PARTITION \"{0}\"", name));
 
                 // Partition types other than Range and List add no VALUES clause.
                 switch (this.PartitionType)
@@ -88,7 +88,7 @@ namespace OpenApi.Data
                 // are prefixed with this partition's name so they stay unique across partitions.
                 if (subpartition != null
                     && !string.IsNullOrEmpty(subpartition.FieldName))
-                    ps.Add(_CreateSubpartitionDDL(_name, subpartition));
+                    ps.Add(_CreateSubpartitionDDL(name, subpartition));
 
                 pps.Add(ps.Join());
             });
