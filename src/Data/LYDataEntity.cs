@@ -687,7 +687,6 @@ namespace OpenApi.Data
         /// </summary>
         public LYDataPage CreatePage()
         {
-            T entity = this._CreateInstance();
             DbParameter[] parameters;
             // The page query is built from this.Entity. It is already parsed by
             // _CreateSelectCommand, so it is not parsed again here.
@@ -704,7 +703,6 @@ namespace OpenApi.Data
             if (method == null)
                 throw LYException.ArgumentNullException("method");
 
-            T entity = this._CreateInstance();
             DbParameter[] parameters;
             // A builder's command is parsed here, so it may use {field}, {table} and {sort}.
             string command = this.Parse(method.Invoke(this.DB, out parameters));
@@ -791,7 +789,7 @@ namespace OpenApi.Data
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
 
             DbParameter[] parameters;
             string command = this._CreateUpdateCommand(entity, out parameters);
@@ -820,7 +818,7 @@ namespace OpenApi.Data
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
 
             //构建参数
             List<DbParameter> parameters = new List<DbParameter>();
@@ -857,7 +855,7 @@ namespace OpenApi.Data
             if (string.IsNullOrEmpty(this.TableName))
                 throw LYDBException.TableNameIsNull();
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
 
@@ -895,7 +893,7 @@ namespace OpenApi.Data
             if (string.IsNullOrEmpty(this.TableName))
                 throw LYDBException.TableNameIsNull();
             if (entity == null)
-                throw new ArgumentNullException("eneity");
+                throw new ArgumentNullException("entity");
             if (this.AttributeField.PrimaryKeys.Count == 0)
                 throw new LYDBException("没有定义主键！");
 
