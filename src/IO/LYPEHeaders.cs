@@ -10,19 +10,6 @@ using System.Security.Cryptography;
 namespace OpenApi.IO
 {
     /// <summary>
-    /// Tells which kind of source an icon or description is taken from.
-    /// </summary>
-    enum LYFileType
-    {
-        Folder,
-        Extension,
-        PE,
-        ICO,
-        CSIDL,
-        Other,
-    }
-
-    /// <summary>
     /// Each data directory entry is 8 bytes: a relative virtual address followed by a size.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
