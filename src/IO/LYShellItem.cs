@@ -280,9 +280,7 @@ namespace OpenApi.IO
         /// <returns></returns>
         public List<LYShellItem> GetFiles()
         {
-            List<LYShellItem> files = _GetItems(false, false);
-
-            return files;
+            return _GetItems(false, false);
         }
 
         /// <summary>
@@ -292,9 +290,7 @@ namespace OpenApi.IO
         /// <returns></returns>
         public List<LYShellItem> GetFiles(bool showHidden)
         {
-            List<LYShellItem> files = _GetItems(false, showHidden);
-
-            return files;
+            return _GetItems(false, showHidden);
         }
 
         /// <summary>
