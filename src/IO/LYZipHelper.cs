@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Runtime.InteropServices;
 
 namespace OpenApi.IO
 {
@@ -35,7 +34,6 @@ namespace OpenApi.IO
         private void _ReadHeader(Stream stream)
         {
             LYZipHeader header = stream.WriteToStruct<LYZipHeader>();
-            Marshal.SizeOf(header);
             // Checks only the first two signature bytes of the local file header.
             if (header.FileType[0] != 'P' || header.FileType[1] != 'K') { throw new LYIOException("不是有效的Zip文件头！"); }
 
