@@ -20,7 +20,7 @@ namespace OpenApi.IO
             byte[] buffer = new byte[1024];
 
             // Starts at 1 so the loop runs at least once; a read of 0 ends it.
-            long count = 1;
+            int count = 1;
             long position = 0;
             while (count > 0)
             {
@@ -30,14 +30,13 @@ namespace OpenApi.IO
                     position += count;
                     // Copies only the bytes actually read, since the last read may fill less than
                     // the 1024-byte buffer.
-                    list.AddRange(buffer.Copy(0, (int)count).ToList());
+                    list.AddRange(buffer.Copy(0, count).ToList());
 
                     if (evt != null)
                     {
                         // Reports the running total against the size passed in; size is 0 when
                         // called from the public overload.
-                        LYStreamEventArgs arg = new LYStreamEventArgs(position, size);
-                        evt(stream, arg);
+                        evt(stream, new LYStreamEventArgs(position, size));
                     }
                 }
             }
