@@ -63,9 +63,9 @@ namespace OpenApi.IO
         {
             // Reads exactly the marshaled size of the type; a short read leaves the rest of the
             // buffer zero.
-            int num = Marshal.SizeOf(type);
-            byte[] buffer = new byte[num];
-            stream.Read(buffer, 0, num);
+            int size = Marshal.SizeOf(type);
+            byte[] buffer = new byte[size];
+            stream.Read(buffer, 0, size);
 
             return buffer.WriteToStruct(type);
         }
