@@ -117,8 +117,7 @@ namespace OpenApi.IO
                 RegistryKey key = fi.GetValue(null) as RegistryKey;
                 if (key != null)
                 {
-                    LYRegistry reg = new LYRegistry(key);
-                    result = reg._CreatePath(list);
+                    result = new LYRegistry(key)._CreatePath(list);
                 }
             }
             
