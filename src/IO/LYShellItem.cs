@@ -221,11 +221,11 @@ namespace OpenApi.IO
 
             List<LYShellItem> items = new List<LYShellItem>();
 
-            SHCONTF sfgtFlags = isFolder ? SHCONTF.SHCONTF_FOLDERS : SHCONTF.SHCONTF_NONFOLDERS;
-            if (showHidden) { sfgtFlags |= SHCONTF.SHCONTF_INCLUDEHIDDEN; }
+            SHCONTF flags = isFolder ? SHCONTF.SHCONTF_FOLDERS : SHCONTF.SHCONTF_NONFOLDERS;
+            if (showHidden) { flags |= SHCONTF.SHCONTF_INCLUDEHIDDEN; }
             IEnumIDList pEnum = null;
 
-            uint hResult = _ShellFolder.EnumObjects(System.IntPtr.Zero, sfgtFlags, out pEnum);
+            uint hResult = _ShellFolder.EnumObjects(System.IntPtr.Zero, flags, out pEnum);
             if (hResult != WindowsAPI.S_OK) { Marshal.ThrowExceptionForHR((int)hResult); }
 
             // An empty folder may give no enumerator, which yields an empty list.
