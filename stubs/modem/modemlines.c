@@ -1,4 +1,4 @@
-/* Stand-in part: LD_PRELOAD library for the modem stand-in (modem.c). A pseudo-terminal has no
+/* LD_PRELOAD library for the modem stand-in (modem.c). A pseudo-terminal has no
  * modem lines, so the ioctls that read and set them (DTR, RTS...) fail with ENOTTY and Mono's
  * SerialPort.Open throws. Where the real ioctl fails so, this keeps the lines' bits itself. */
 #define _GNU_SOURCE
