@@ -677,7 +677,7 @@ namespace OpenApi.Imaging
                     this._FillNone(image, path);
                     break;
                 case LYImageLayout.Tile:
-                    this._FillTite(image, path);
+                    this._FillTile(image, path);
                     break;
                 case LYImageLayout.Center:
                     this._FillCenter(image, path);
@@ -710,7 +710,7 @@ namespace OpenApi.Imaging
             if (bitmap != image) bitmap.Dispose();
         }
 
-        void _FillTite(Image image, GraphicsPath path)
+        void _FillTile(Image image, GraphicsPath path)
         {
             Bitmap bitmap = LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
             using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Tile))
