@@ -75,8 +75,7 @@ namespace OpenApi.Imaging
         public static Color GetLighterColor(Color color, float perLighter)
         {
             LYHLSColor lhc = new LYHLSColor(color);
-            Color result = lhc.Lighter(perLighter);
-            return result;
+            return lhc.Lighter(perLighter);
         }
 
         /// <summary>
@@ -97,8 +96,7 @@ namespace OpenApi.Imaging
         public static Color GetDarkerColor(Color color, float perDarker)
         {
             LYHLSColor lhc = new LYHLSColor(color);
-            Color result = lhc.Darker(perDarker);
-            return result;
+            return lhc.Darker(perDarker);
         }
 
         /// <summary>

@@ -28,14 +28,12 @@ namespace OpenApi.Imaging
 
         public static LYGraphics FromHwnd(IntPtr hwnd)
         {
-            LYGraphics g = new LYGraphics(Graphics.FromHwnd(hwnd));
-            return g;
+            return new LYGraphics(Graphics.FromHwnd(hwnd));
         }
 
         public static LYGraphics FromImage(Image image)
         {
-            LYGraphics g = new LYGraphics(Graphics.FromImage(image));
-            return g;
+            return new LYGraphics(Graphics.FromImage(image));
         }
 
         #region DrawTextToImage/DrawWordToImage
@@ -429,8 +427,7 @@ namespace OpenApi.Imaging
             // Adds log10 of the font size and then truncates. For example, size 10 adds 1 and size
             // 100 adds 2.
             y = (int)(y + Math.Log10(style.Font.Size));//下坡度补偿
-            RectangleF rect = new RectangleF(x, y, rotateSize.Width, rotateSize.Height);
-            return rect;
+            return new RectangleF(x, y, rotateSize.Width, rotateSize.Height);
         }
 
         /// <summary>
