@@ -767,8 +767,8 @@ namespace OpenApi.Imaging
             Bitmap zoom = LYImage.Zoom((Bitmap)image, size.Width, size.Height);
             Bitmap newImage = LYImage.Clipping(zoom, path, ContentAlignment.MiddleCenter);
             PointF p = new PointF();
-            p.X = rect.X + (rect.Width - (int)newImage.Width) / 2f;
-            p.Y = rect.Y + (rect.Height - (int)newImage.Height) / 2f;
+            p.X = rect.X + (rect.Width - newImage.Width) / 2f;
+            p.Y = rect.Y + (rect.Height - newImage.Height) / 2f;
             this.Graphics.DrawImage(newImage, p);
             newImage.Dispose();
             zoom.Dispose();

@@ -156,7 +156,7 @@ namespace OpenApi.Imaging
 
                         // The group name is the first element of the resource name, or 0 when the
                         // name is empty.
-                        group.Name = (uint)(resource.Name.Length == 0 ? 0 : resource.Name[0]);
+                        group.Name = resource.Name.Length == 0 ? 0 : resource.Name[0];
                         group.Icons = _ReadIconGroupFromStream(stream, false);
 
                         foreach (LYIconInfo icon in group.Icons)

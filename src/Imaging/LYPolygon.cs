@@ -17,7 +17,7 @@ namespace OpenApi.Imaging
         /// <returns></returns>
         public static bool IsInPolygon(Point[] points, Point point)
         {
-            return LYPolygon.IsInPolygon(Array.ConvertAll(points, p => (PointF)p), (PointF)point);
+            return LYPolygon.IsInPolygon(Array.ConvertAll(points, p => (PointF)p), point);
         }
 
         /// <summary>
