@@ -68,45 +68,45 @@ namespace OpenApi.Imaging
         private static RectangleF _GetClipRectangle(System.Drawing.Bitmap image, SizeF size, ContentAlignment align)
         {
             // Starts at zero origin and size; each axis is then filled in separately.
-            RectangleF clipSize = new Rectangle();
+            RectangleF clipRect = new Rectangle();
 
             // A requested width wider than the image is clamped to the full width, and alignment
             // is ignored on that axis.
             if (size.Width > image.Width)
             {
-                clipSize.X = 0;
-                clipSize.Width = image.Width;
+                clipRect.X = 0;
+                clipRect.Width = image.Width;
             }
             else
             {
-                clipSize.Width = size.Width;
+                clipRect.Width = size.Width;
 
                 // Horizontal placement is read from the enum name's suffix (Left, Center, Right).
                 // Example: image 200 wide, size 100, Center gives X = 50.
-                if (align.ToString().EndsWith("Left")) clipSize.X = 0;
-                if (align.ToString().EndsWith("Center")) clipSize.X = (image.Width - size.Width) / 2;
-                if (align.ToString().EndsWith("Right")) clipSize.X = image.Width - size.Width;
+                if (align.ToString().EndsWith("Left")) clipRect.X = 0;
+                if (align.ToString().EndsWith("Center")) clipRect.X = (image.Width - size.Width) / 2;
+                if (align.ToString().EndsWith("Right")) clipRect.X = image.Width - size.Width;
             }
 
             // Same clamping rule for height; an oversized height keeps the whole image height at Y
             // = 0.
             if (size.Height > image.Height)
             {
-                clipSize.Y = 0;
-                clipSize.Height = image.Height;
+                clipRect.Y = 0;
+                clipRect.Height = image.Height;
             }
             else
             {
-                clipSize.Height = size.Height;
+                clipRect.Height = size.Height;
 
                 // Vertical placement is read from the enum name's prefix (Top, Middle, Bottom).
                 // Example: image 300 high, size 100, Bottom gives Y = 200.
-                if (align.ToString().StartsWith("Top")) clipSize.Y = 0;
-                if (align.ToString().StartsWith("Middle")) clipSize.Y = (image.Height - size.Height) / 2;
-                if (align.ToString().StartsWith("Bottom")) clipSize.Y = image.Height - size.Height;
+                if (align.ToString().StartsWith("Top")) clipRect.Y = 0;
+                if (align.ToString().StartsWith("Middle")) clipRect.Y = (image.Height - size.Height) / 2;
+                if (align.ToString().StartsWith("Bottom")) clipRect.Y = image.Height - size.Height;
             }
 
-            return clipSize;
+            return clipRect;
         }
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace OpenApi.Imaging
             attributes.ClearColorKey();
             attributes.SetColorMatrix(matrix);
 
-            Rectangle size = new Rectangle(0, 0, image.Width, image.Height);
+            Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
 
-            gp.DrawImage(image, size, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+            gp.DrawImage(image, rect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
 
             return image;
         }

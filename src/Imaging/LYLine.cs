@@ -311,10 +311,10 @@ namespace OpenApi.Imaging
             // Returns null for a zero-length line; callers must check the result before use.
             if (Length <= 0) return null;
 
-            GraphicsPath graphics = new GraphicsPath();
-            graphics.AddLine(P1, P2);
+            GraphicsPath path = new GraphicsPath();
+            path.AddLine(P1, P2);
 
-            return graphics;
+            return path;
         }
 
         /// <summary>
