@@ -28,14 +28,12 @@ namespace OpenApi.Imaging
 
         public static LYGraphics FromHwnd(IntPtr hwnd)
         {
-            LYGraphics g = new LYGraphics(Graphics.FromHwnd(hwnd));
-            return g;
+            return new LYGraphics(Graphics.FromHwnd(hwnd));
         }
 
         public static LYGraphics FromImage(Image image)
         {
-            LYGraphics g = new LYGraphics(Graphics.FromImage(image));
-            return g;
+            return new LYGraphics(Graphics.FromImage(image));
         }
 
         #region DrawTextToImage/DrawWordToImage
@@ -429,8 +427,7 @@ namespace OpenApi.Imaging
             // Adds log10 of the font size and then truncates. For example, size 10 adds 1 and size
             // 100 adds 2.
             y = (int)(y + Math.Log10(style.Font.Size));//下坡度补偿
-            RectangleF rect = new RectangleF(x, y, rotateSize.Width, rotateSize.Height);
-            return rect;
+            return new RectangleF(x, y, rotateSize.Width, rotateSize.Height);
         }
 
         /// <summary>
@@ -677,7 +674,7 @@ namespace OpenApi.Imaging
                     this._FillNone(image, path);
                     break;
                 case LYImageLayout.Tile:
-                    this._FillTite(image, path);
+                    this._FillTile(image, path);
                     break;
                 case LYImageLayout.Center:
                     this._FillCenter(image, path);
@@ -710,7 +707,7 @@ namespace OpenApi.Imaging
             if (bitmap != image) bitmap.Dispose();
         }
 
-        void _FillTite(Image image, GraphicsPath path)
+        void _FillTile(Image image, GraphicsPath path)
         {
             Bitmap bitmap = LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
             using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Tile))
@@ -770,8 +767,8 @@ namespace OpenApi.Imaging
             Bitmap zoom = LYImage.Zoom((Bitmap)image, size.Width, size.Height);
             Bitmap newImage = LYImage.Clipping(zoom, path, ContentAlignment.MiddleCenter);
             PointF p = new PointF();
-            p.X = rect.X + (rect.Width - (int)newImage.Width) / 2f;
-            p.Y = rect.Y + (rect.Height - (int)newImage.Height) / 2f;
+            p.X = rect.X + (rect.Width - newImage.Width) / 2f;
+            p.Y = rect.Y + (rect.Height - newImage.Height) / 2f;
             this.Graphics.DrawImage(newImage, p);
             newImage.Dispose();
             zoom.Dispose();
