@@ -31,7 +31,7 @@ namespace OpenApi
             {
                 postMessage = _CreateBaseData(data, parameterName, index);
             }
-            else if ((parameterType.IsGenericType || parameterType.IsArray) && data is System.Collections.IEnumerable)
+            else if (data.IsCollection())
             {
                 // Collections ignore the caller's index; each element is numbered from 0 by its
                 // position. A generic type that is not enumerable, as a dictionary's key/value
@@ -167,7 +167,7 @@ namespace OpenApi
             {
                 json = _CreateObjectJsonMessage(instance);
             }
-            else if ((instanceType.IsGenericType || instanceType.IsArray) && instance is System.Collections.IEnumerable)
+            else if (instance.IsCollection())
             {
                 json = _CreateGenericJsonMessage(instance);
             }
@@ -286,7 +286,7 @@ namespace OpenApi
             {
                 xml = _CreateBaseXmlMessage(instance);
             }
-            else if ((instanceType.IsGenericType || instanceType.IsArray) && instance is System.Collections.IEnumerable)
+            else if (instance.IsCollection())
             {
                 xml = _CreateGenericXmlMessage(instance);
             }

@@ -34,6 +34,16 @@ namespace OpenApi
 
         #region Value
         /// <summary>
+        /// A generic type or an array that can be enumerated is a collection; a generic type that
+        /// is not enumerable, as a dictionary's key/value pair, is an object.
+        /// </summary>
+        internal static bool IsCollection(this object value)
+        {
+            Type type = value.GetType();
+            return (type.IsGenericType || type.IsArray) && value is System.Collections.IEnumerable;
+        }
+
+        /// <summary>
         /// 获取对象的值。
         /// </summary>
         /// <param name="objectValue">对象值</param>
@@ -79,7 +89,7 @@ namespace OpenApi
                 default:
                     if (objType.IsEnum || objType == typeof(char))
                         value = string.Format("\"{0}\"", objectValue.ToString().WebEscape());
-                    else if ((objType.IsGenericType || objType.IsArray) && objectValue is System.Collections.IEnumerable)
+                    else if (objectValue.IsCollection())
                     {
                         value = _GetArrayValue(objectValue);
                     }
