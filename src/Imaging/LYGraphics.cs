@@ -671,10 +671,10 @@ namespace OpenApi.Imaging
             switch (layout)
             {
                 case LYImageLayout.None:
-                    this._FillNone(image, path);
+                    this._FillTexture(image, path, WrapMode.Clamp);
                     break;
                 case LYImageLayout.Tile:
-                    this._FillTile(image, path);
+                    this._FillTexture(image, path, WrapMode.Tile);
                     break;
                 case LYImageLayout.Center:
                     this._FillCenter(image, path);
@@ -693,28 +693,17 @@ namespace OpenApi.Imaging
         /// <summary>
         /// Images used for filling are cast to Bitmap, so a non-Bitmap Image throws.
         /// </summary>
-        void _FillNone(Image image, GraphicsPath path)
+        void _FillTexture(Image image, GraphicsPath path, WrapMode wrapMode)
         {
             // The clipped bitmap starts at the path's top-left corner, and so does the brush.
             Bitmap bitmap = LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
-            using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Clamp))
+            using (TextureBrush brush = new TextureBrush(bitmap, wrapMode))
             {
                 brush.TranslateTransform(path.ToRectangle().X, path.ToRectangle().Y);
                 this.Graphics.FillPath(brush, path);
             }
             // Clipping gives back the image itself when the path is larger than it; only a new
             // bitmap is released.
-            if (bitmap != image) bitmap.Dispose();
-        }
-
-        void _FillTile(Image image, GraphicsPath path)
-        {
-            Bitmap bitmap = LYImage.Clipping((Bitmap)image, path, ContentAlignment.MiddleCenter);
-            using (TextureBrush brush = new TextureBrush(bitmap, WrapMode.Tile))
-            {
-                brush.TranslateTransform(path.ToRectangle().X, path.ToRectangle().Y);
-                this.Graphics.FillPath(brush, path);
-            }
             if (bitmap != image) bitmap.Dispose();
         }
 
