@@ -163,7 +163,8 @@ namespace OpenApi.Imaging
 
             // Picks which segment comes first, so that line1 turns into line2 anticlockwise on screen
             // (towards smaller angles), the turn that the centre and start angle below assume.
-            if ((X2 - X1) * (p.Y - Y2) < (Y2 - Y1) * (p.X - X2))
+            bool anticlockwise = (X2 - X1) * (p.Y - Y2) < (Y2 - Y1) * (p.X - X2);
+            if (anticlockwise)
             {
                 line1 = this;
                 line2 = new LYLine(P2, p);
@@ -209,7 +210,7 @@ namespace OpenApi.Imaging
 
             int result = 0;
 
-            if ((X2 - X1) * (p.Y - Y2) < (Y2 - Y1) * (p.X - X2))
+            if (anticlockwise)
             {
                 resultLine1 = htl;
                 resultLine2 = mtl;
